@@ -1,0 +1,291 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+namespace WorkshopLiteWpf
+{
+    public static class MachineArt
+    {
+        /// <summary>
+        /// Keys and Names are parallel arrays matched by index, so an entry added to one must go at
+        /// the same position in the other. Keys[0] is the fallback for any unknown key.
+        /// </summary>
+        public static readonly string[] Keys = {"other","drill","generator","mower","chainsaw","trimmer","compressor","washer","saw"};
+        public static readonly string[] Names = {"Muu masin","Trell","Generaator","Muruniiduk","Kettsaag","Trimmer","Kompressor","Survepesur","Ketassaag"};
+        /// <summary>
+        /// The cache is a plain Dictionary with no locking, so Create is meant to be called from
+        /// one thread, normally the UI thread.
+        /// </summary>
+        private static readonly Dictionary<string, ImageSource> cache = new Dictionary<string, ImageSource>();
+        private static Brush B(string hex)
+        {
+            return (Brush)new BrushConverter().ConvertFromString(hex);
+        }
+        private static void Path(DrawingContext d, string geometry, Brush fill)
+        {
+            d.DrawGeometry(fill, new Pen(B("#20364B"), 1.4), Geometry.Parse(geometry));
+        }
+        private static void Wheel(DrawingContext d, double x, double y, double r)
+        {
+            d.DrawEllipse(B("#263849"), null, new Point(x,y), r, r);
+            d.DrawEllipse(B("#B3C9D6"), null, new Point(x,y), r * 0.46, r * 0.46);
+            d.DrawEllipse(B("#607C8D"), null, new Point(x,y), r * 0.19, r * 0.19);
+        }
+        public static string Normalize(string key)
+        {
+            // Any key missing from Keys, null included, becomes "other". This means the car, van,
+            // truck, tractor and motorcycle cases in Create can never be reached through Create,
+            // and those keys draw the default picture.
+            return Array.IndexOf(Keys, key) < 0 ? Keys[0] : key;
+        }
+        public static ImageSource Create(string key)
+        {
+            key = Normalize(key);
+            // The theme is part of the cache key because the body gradient depends on it. Without
+            // the suffix, a picture drawn before a theme switch would be served afterwards in the
+            // old colours.
+            string storageKey = key + (CarbonTheme.Enabled() ? "|carbon" : "");
+            ImageSource cached;
+            if (cache.TryGetValue(storageKey, out cached)) return cached;
+
+            DrawingGroup group = new DrawingGroup();
+            using (DrawingContext d = group.Open())
+            {
+                // The transparent 100x76 rectangle fixes the drawing bounds. Without it the
+                // DrawingImage would shrink to the shapes actually drawn, and each machine would
+                // scale differently inside the same Image size.
+                d.DrawRectangle(Brushes.Transparent, null, new Rect(0,0,100,76));
+                // The first two hex digits of this colour are alpha, so the ground shadow is
+                // mostly transparent.
+                d.DrawEllipse(B("#180E2539"), null, new Point(50,68), 37, 4);
+                Brush body = CarbonTheme.Enabled()
+                    ? new LinearGradientBrush(Color.FromRgb(225,102,116), Color.FromRgb(121,37,53), 65)
+                    : new LinearGradientBrush(Color.FromRgb(113,206,186), Color.FromRgb(30,115,118), 65);
+                Brush dark = new LinearGradientBrush(Color.FromRgb(232,242,247), Color.FromRgb(120,148,167), 90);
+                switch (key)
+                {
+                    case "drill":
+                        Path(d, "M 20,17 L 63,17 76,24 76,39 56,43 50,58 51,63 29,63 35,40 20,37 Z", body);
+                        Path(d, "M 76,24 L 88,26 88,36 76,38 Z", dark);
+                        d.DrawLine(new Pen(B("#64798C"),4), new Point(88,31), new Point(97,31));
+                        d.DrawRoundedRectangle(B("#263849"), null, new Rect(23,59,35,9), 3, 3);
+                        for(int x=0;x<3;x++) d.DrawLine(new Pen(B("#CBECE3"),2), new Point(27+x*6,23), new Point(27+x*6,32));
+                        break;
+                    case "generator":
+                        d.DrawRoundedRectangle(null, new Pen(B("#314A5A"),5), new Rect(15,16,72,47), 6, 6);
+                        d.DrawRoundedRectangle(body, null, new Rect(21,24,60,31), 4, 4);
+                        d.DrawRoundedRectangle(dark, null, new Rect(22,17,42,10), 3, 3);
+                        d.DrawEllipse(B("#273E50"), null, new Point(42,43), 13, 13);
+                        for(int x=0;x<4;x++) d.DrawLine(new Pen(B("#74939F"),2), new Point(32,35+x*5), new Point(51,35+x*5));
+                        d.DrawRectangle(B("#DFEBF1"), null, new Rect(61,32,14,16));
+                        Wheel(d,23,63,6); Wheel(d,79,63,6);
+                        break;
+                    case "mower":
+                        Path(d, "M 17,50 L 27,38 63,38 80,50 83,60 14,60 Z", body);
+                        d.DrawRoundedRectangle(B("#344C5E"), null, new Rect(35,28,29,19), 4, 4);
+                        d.DrawRoundedRectangle(dark, null, new Rect(39,25,21,8), 2, 2);
+                        d.DrawLine(new Pen(B("#4E697C"),4), new Point(68,44), new Point(85,10));
+                        d.DrawLine(new Pen(B("#273E50"),5), new Point(83,10), new Point(96,10));
+                        Wheel(d,24,60,9); Wheel(d,73,60,10);
+                        break;
+                    case "chainsaw":
+                        Path(d, "M 49,36 L 84,23 Q 98,21 94,33 L 57,51 Z", dark);
+                        d.DrawLine(new Pen(B("#526D80"),2), new Point(58,39), new Point(87,28));
+                        d.DrawRoundedRectangle(body, null, new Rect(12,34,44,27), 5, 5);
+                        d.DrawRoundedRectangle(null, new Pen(B("#263849"),5), new Rect(18,21,26,20), 6, 6);
+                        d.DrawRectangle(B("#314A5A"), null, new Rect(11,49,14,10));
+                        break;
+                    case "trimmer":
+                        d.DrawLine(new Pen(B("#627F91"),5), new Point(25,62), new Point(76,19));
+                        d.DrawRoundedRectangle(body, null, new Rect(69,10,21,21), 6, 6);
+                        Path(d, "M 10,60 Q 24,49 40,61 L 37,67 10,67 Z", body);
+                        d.DrawLine(new Pen(B("#273E50"),4), new Point(45,41), new Point(38,28));
+                        d.DrawLine(new Pen(B("#273E50"),4), new Point(38,28), new Point(28,29));
+                        break;
+                    case "compressor":
+                        d.DrawRoundedRectangle(body, new Pen(B("#20364B"),1), new Rect(12,39,74,23), 11, 11);
+                        d.DrawRectangle(dark, null, new Rect(29,23,30,18));
+                        d.DrawRectangle(B("#314A5A"), null, new Rect(31,18,23,8));
+                        d.DrawEllipse(Brushes.White, new Pen(B("#314A5A"),2), new Point(71,32), 7, 7);
+                        d.DrawLine(new Pen(B("#314A5A"),2), new Point(71,32), new Point(75,28));
+                        Wheel(d,26,64,7); Wheel(d,76,64,7);
+                        break;
+                    case "washer":
+                        d.DrawRoundedRectangle(body, new Pen(B("#20364B"),1), new Rect(27,24,38,39), 8, 8);
+                        d.DrawRoundedRectangle(null, new Pen(B("#314A5A"),4), new Rect(35,10,22,26), 5, 5);
+                        Wheel(d,34,64,7); Wheel(d,59,64,7);
+                        d.DrawLine(new Pen(B("#4C697A"),3), new Point(73,61), new Point(83,17));
+                        d.DrawLine(new Pen(B("#273E50"),5), new Point(81,26), new Point(87,30));
+                        d.DrawGeometry(null, new Pen(B("#334D5D"),2), Geometry.Parse("M 64,44 C 94,69 58,76 74,60"));
+                        break;
+                    case "saw":
+                        d.DrawEllipse(dark, new Pen(B("#577383"),2), new Point(57,47), 22, 22);
+                        d.DrawEllipse(B("#314A5A"), null, new Point(57,47), 5, 5);
+                        Path(d, "M 15,46 L 25,29 57,24 Q 77,28 78,43 L 49,43 42,54 15,54 Z", body);
+                        d.DrawRoundedRectangle(null, new Pen(B("#314A5A"),5), new Rect(22,17,28,17), 5, 5);
+                        d.DrawLine(new Pen(B("#647F90"),4), new Point(12,66), new Point(84,66));
+                        break;
+                    case "car": case "van": case "truck": case "tractor":
+                        bool car = key == "car";
+                        if (key == "tractor")
+                        { Wheel(d,28,55,16); Wheel(d,78,61,9); Path(d,"M 38,54 L 38,22 61,22 65,40 86,43 86,56 Z",body); Path(d,"M 43,26 L 57,26 60,39 43,39 Z",dark); }
+                        else
+                        { Path(d,car?"M 9,49 L 24,43 36,27 64,27 78,42 91,47 91,59 9,59 Z":"M 12,55 L 12,25 61,25 79,42 90,45 90,59 12,59 Z",body); Path(d,car?"M 39,31 L 60,31 70,42 30,42 Z":"M 53,29 L 60,29 73,41 53,41 Z",dark); d.DrawRectangle(B("#F7DE9B"),null,new Rect(83,48,7,5)); Wheel(d,28,59,10); Wheel(d,75,59,10); }
+                        break;
+                    case "motorcycle":
+                        Wheel(d,21,58,13); Wheel(d,79,58,13);
+                        d.DrawGeometry(null, new Pen(B("#577383"),4), Geometry.Parse("M 21,58 L 41,38 58,57 21,58 M 58,57 L 69,31 79,58"));
+                        Path(d, "M 36,33 Q 50,20 62,34 L 55,43 36,42 Z", body);
+                        d.DrawLine(new Pen(B("#263849"),5), new Point(22,34), new Point(39,34));
+                        d.DrawLine(new Pen(B("#263849"),4), new Point(66,26), new Point(77,26));
+                        break;
+                    default:
+                        d.DrawRoundedRectangle(body, new Pen(B("#20364B"),1), new Rect(17,28,67,35), 5, 5);
+                        d.DrawRoundedRectangle(null, new Pen(B("#314A5A"),5), new Rect(37,16,26,18), 5, 5);
+                        d.DrawLine(new Pen(dark,4), new Point(18,42), new Point(83,42));
+                        d.DrawRectangle(dark, null, new Rect(46,37,10,12));
+                        break;
+                }
+            }
+            // The drawing and the image are frozen so the cached instance can be shared by many
+            // Image controls and stays unchanged.
+            group.Freeze();
+            ImageSource img = new DrawingImage(group); img.Freeze();
+            cache[storageKey] = img;
+            return img;
+        }
+        /// <summary>
+        /// The header is built fresh on every call and is not cached. Its grid colour and the
+        /// embedded machine pictures follow the theme that is active at the moment of the call.
+        /// </summary>
+        public static ImageSource Header()
+        {
+            DrawingGroup g = new DrawingGroup();
+            using (DrawingContext d = g.Open())
+            {
+                // The rectangle fixes the bounds at 450x112 so the banner keeps its layout when it
+                // is scaled.
+                d.DrawRectangle(Brushes.Transparent,null,new Rect(0,0,450,112));
+                Pen grid = new Pen(CarbonTheme.Enabled() ? B("#5E3540") : B("#31586A"),1);
+                // This draws seven parallel diagonal lines spaced 60 units apart. The first runs
+                // from (10,108) to (100,7) and the last from (370,108) to (460,7).
+                for(int x=0;x<7;x++) d.DrawLine(grid,new Point(10+x*60,108),new Point(100+x*60,7));
+                d.DrawLine(grid,new Point(3,107),new Point(448,107));
+                d.DrawImage(Create("generator"), new Rect(150,12,140,102));
+                d.DrawImage(Create("drill"), new Rect(278,9,137,104));
+                // The mower is drawn last, so it sits on top wherever it overlaps the generator.
+                d.DrawImage(Create("mower"), new Rect(28,20,125,95));
+            }
+            g.Freeze();
+            return new DrawingImage(g);
+        }
+        /// <summary>
+        /// Each item's Tag carries its key from Keys, while the displayed text is Names passed
+        /// through L.T. The selected index lines up with Keys because the items are added in array
+        /// order.
+        /// </summary>
+        public static ComboBox Picker(string current)
+        {
+            ComboBox box = new ComboBox { Padding = new Thickness(6) };
+            for (int i = 0; i < Keys.Length; i++)
+            {
+                StackPanel p = new StackPanel { Orientation = Orientation.Horizontal };
+                p.Children.Add(new Image { Source = Create(Keys[i]), Width = 52, Height = 40, Margin = new Thickness(0,0,12,0) });
+                p.Children.Add(new TextBlock { Text = L.T(Names[i]), VerticalAlignment = VerticalAlignment.Center });
+                box.Items.Add(new ComboBoxItem { Tag = Keys[i], Content = p });
+            }
+            // An unknown or null current value selects "other" (index 0), so the box always starts
+            // with a selection.
+            box.SelectedIndex = Array.IndexOf(Keys, Normalize(current));
+            return box;
+        }
+    }
+
+    public static class VisualUi
+    {
+        /// <summary>
+        /// Any language code other than "en" or "ru" falls back to the Estonian text.
+        /// </summary>
+        public static string T(string et, string en, string ru)
+        {
+            return L.Code == "en" ? en : (L.Code == "ru" ? ru : et);
+        }
+        public static ImageSource AppIcon()
+        {
+            // BitmapCacheOption.OnLoad reads the whole image before the stream is disposed at the
+            // end of the using block. Without it the frame would still depend on the closed
+            // stream.
+            using (var stream = typeof(VisualUi).Assembly.GetManifestResourceStream("WorkshopLite.AppIcon"))
+            {
+                var frame = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+                frame.Freeze();
+                return frame;
+            }
+        }
+        private static TextBlock Text(string value, double size, Brush color)
+        {
+            return new TextBlock { Text = value, FontSize = size, Foreground = color, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(0,0,0,8) };
+        }
+        public static void Heading(Panel panel, string text, double size)
+        {
+            panel.Children.Add(Text(text, size, Ui.Navy));
+        }
+    }
+
+    /// <summary>
+    /// Every action button closes this window before it runs its action, so the callbacks operate
+    /// with the settings window already gone.
+    /// </summary>
+    public class SettingsWindow : Window
+    {
+        public SettingsWindow(int theme, Action<int> setTheme, Action backup, Action restore, Action about, Action trash, Action diagnostics, Action usb)
+        {
+            Title = Texts.Get("settings"); Width = 760; Height=610; MinWidth=620; MinHeight=450;
+            // Capping the height at the work area keeps the window on screen. Content taller than
+            // that scrolls in the ScrollViewer.
+            MaxHeight=SystemParameters.WorkArea.Height; WindowStartupLocation=WindowStartupLocation.CenterOwner; Background=Ui.Bg;
+            FontFamily=new FontFamily("Segoe UI"); Icon = VisualUi.AppIcon();
+            StackPanel root=new StackPanel{Margin=new Thickness(28)};
+            Content=new ScrollViewer{Content=root,VerticalScrollBarVisibility=ScrollBarVisibility.Auto};
+            VisualUi.Heading(root, Texts.Get("settings"),30);
+            VisualUi.Heading(root, VisualUi.T("Kujundus","Appearance","Оформление"),16);
+            ComboBox theme_box=new ComboBox{Name="AppearanceTheme",Padding=new Thickness(8),Margin=new Thickness(0,0,0,12)};
+            // The item order must match the theme indices that setTheme expects, because the
+            // selected index is passed through unchanged. Index 4 is the carbon theme.
+            theme_box.Items.Add(L.T("Ookean")); theme_box.Items.Add("Blue Grey"); theme_box.Items.Add("Graphite"); theme_box.Items.Add("Midnight");
+            theme_box.Items.Add("ToolRepair Carbon");
+            // setTheme runs first so that Store.Data.Theme is already updated when
+            // CarbonTheme.Apply reads it.
+            theme_box.SelectedIndex=theme; theme_box.SelectionChanged+=delegate{ setTheme(theme_box.SelectedIndex); CarbonTheme.Apply(this, Store.Data.Theme == "ToolRepairCarbon"); };
+            root.Children.Add(theme_box);
+            root.Children.Add(new TextBlock{Text=VisualUi.T("Kujundus jäetakse järgmiseks avamiseks meelde.","Your appearance choice is saved.","Оформление сохраняется для следующего запуска."),Foreground=Ui.Muted,TextWrapping=TextWrapping.Wrap,Margin=new Thickness(0,0,0,24)});
+            VisualUi.Heading(root, VisualUi.T("Andmed ja varukoopiad","Data and backups","Данные и резервные копии"),16);
+            WrapPanel group = new WrapPanel{Margin=new Thickness(0,8,0,12)}; root.Children.Add(group);
+            Add(group, L.T("Varukoopia"), backup); Add(group, L.T("Taasta"), restore); Add(group, L.T("Prügikast"), trash);
+            WrapPanel support = new WrapPanel { Margin = new Thickness(0, 0, 0, 24) }; root.Children.Add(support);
+            Add(support, VisualUi.T("USB-varunduse seaded","USB backup settings","Настройки USB-копирования"), usb);
+            WrapPanel links=new WrapPanel{Margin=new Thickness(0,6,0,24)}; root.Children.Add(links);
+            Add(links, L.T("Teave"), about); Add(links, L.T("Diagnostika"), diagnostics);
+            Button company=new Button{Name="CompanySettings",Content=SuitePrinting.T(L.Code,"Ettevõtte andmed / A4","Company details / A4","Реквизиты компании / A4"),Padding=new Thickness(16,9,16,9),Margin=new Thickness(0,8,0,16),HorizontalAlignment=HorizontalAlignment.Left};
+            // The new profile is saved immediately. If Store.Save throws, the previous profile is
+            // put back in memory so it does not disagree with what is on disk, and the exception
+            // is then rethrown to the caller.
+            company.Click+=delegate{CompanyProfileEditor.Edit(this,Store.Data.IntakeProfile,L.Code,next=>{IntakeProfile removed=Store.Data.IntakeProfile;Store.Data.IntakeProfile=next;try{Store.Save();}catch{Store.Data.IntakeProfile=removed;throw;}},true);};root.Children.Add(company);
+            root.Children.Add(CarbonTheme.Utilities(this,Store.Root,"Workshop Lite",L.Code));
+            Button close=Ui.Button("Sulge",true); close.HorizontalAlignment=HorizontalAlignment.Right; close.Click+=delegate{Close();}; root.Children.Add(close);
+        }
+        private void Add(Panel panel, string label, Action action)
+        {
+            Button b=Ui.Button(label,false); b.Margin=new Thickness(0,0,8,8);
+            // Close is called before the action, so a dialog opened by the action does not have
+            // this window as its owner.
+            b.Click += delegate { Close(); action(); };
+            panel.Children.Add(b);
+        }
+    }
+}

@@ -1,0 +1,376 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Resources;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+
+public static class SuiteSupport
+{
+    public const string BundleVersion = "1.8.0";
+    public static string ModuleVersion { get { return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(3); } }
+    public static string VersionLabel { get { return "v" + ModuleVersion + (File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"LiteSuite.exe")) ? " · LiteSuite " + BundleVersion : "") + " Freeware"; } }
+
+    public static void RemoveOwnedShortcuts(string desktop)
+    {
+        object shell=null;
+        try{
+            shell=Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"));
+            string[] names={"LiteSuite.exe","FilamentLite.exe","WorkshopLite.exe","TelriVel.exe"};
+            foreach(string file in names){
+                string stem=Path.GetFileNameWithoutExtension(file);
+                // This display name must match the one Shortcut builds, or shortcuts it created
+                // would not be found here; for example "WorkshopLite" becomes "Workshop Lite".
+                string display=stem=="LiteSuite"?"Lite Suite":stem.Replace("Lite"," Lite");
+                // Both names that Shortcut can produce are checked, the plain one and the " (Lite
+                // Suite)" fallback.
+                foreach(string suffix in new string[]{".lnk"," (Lite Suite).lnk"}){
+                    string shortcut=Path.Combine(desktop,display+suffix);
+                    if(!File.Exists(shortcut)) continue;
+                    object linkObject=null;
+                    try{
+                        linkObject=shell.GetType().InvokeMember("CreateShortcut",System.Reflection.BindingFlags.InvokeMethod,null,shell,new object[]{shortcut});
+                        string target=Convert.ToString(linkObject.GetType().InvokeMember("TargetPath",System.Reflection.BindingFlags.GetProperty,null,linkObject,null));
+                        // A shortcut is deleted only when its target is this folder's executable
+                        // of the same name, so same-named shortcuts to other installs are kept.
+                        if(string.Equals(target,Path.Combine(AppDomain.CurrentDomain.BaseDirectory,file),StringComparison.OrdinalIgnoreCase)) File.Delete(shortcut);
+                    }finally{ if(linkObject!=null) Marshal.FinalReleaseComObject(linkObject); }
+                }
+            }
+        }finally{ if(shell!=null) Marshal.FinalReleaseComObject(shell); }
+    }
+
+    public static bool Known(string file)
+    {
+        return Array.IndexOf(Programs, file) >= 0;
+    }
+
+    public static string ReadDefault()
+    {
+        string value=ReadSettings().DocumentElement.GetAttribute("program");
+        // Unknown or missing values come back as "", which callers treat as "show the selector".
+        return Known(value) ? value : "";
+    }
+
+    private static XmlDocument ReadSettings()
+    {
+        XmlDocument x=new XmlDocument();
+        x.XmlResolver=null;
+        try{
+            // DTDs and external resolution are off and the size is capped at 65536 characters, so
+            // the file is read as plain data only.
+            using(XmlReader r=XmlReader.Create(SettingsPath,new XmlReaderSettings{DtdProcessing=DtdProcessing.Prohibit,XmlResolver=null,MaxCharactersInDocument=65536}))
+                x.Load(r);
+        }catch{
+            // An unreadable, oversized or malformed settings file is discarded rather than
+            // reported, so the launcher always starts with empty settings instead of failing.
+            x.RemoveAll();
+        }
+        // Callers read DocumentElement without null checks; this guarantees a root named "startup"
+        // even after a failed or empty load.
+        if(x.DocumentElement==null || x.DocumentElement.Name!="startup"){
+            x.RemoveAll();
+            x.AppendChild(x.CreateElement("startup"));
+        }
+        return x;
+    }
+    public static bool Carbon()
+    {
+        return ReadSettings().DocumentElement.GetAttribute("theme")=="carbon";
+    }
+    public static void SetCarbon(bool enabled)
+    {
+        SaveSetting("theme", enabled ? "carbon" : "light");
+    }
+
+    public static void SetDefault(string file)
+    {
+        // An empty string clears the default; any other value must be one of Programs.
+        if(file!="" && !Known(file)) throw new ArgumentException("Unknown program");
+        SaveSetting("program", file);
+    }
+
+    private static void SaveSetting(string name, string value)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(SettingsPath));
+        XmlDocument x=ReadSettings();
+        x.DocumentElement.SetAttribute(name, value);
+        // The temporary file sits next to the settings file so File.Replace and File.Move stay on
+        // one volume; a failed write leaves the old startup.xml untouched, and the finally deletes
+        // any leftover temporary file.
+        string target=SettingsPath+"."+Guid.NewGuid().ToString("N")+".tmp";
+        try{
+            x.Save(target);
+            // File.Replace needs an existing destination, so the first save falls back to
+            // File.Move.
+            if(File.Exists(SettingsPath)) File.Replace(target,SettingsPath,null);
+            else File.Move(target,SettingsPath);
+        }finally{ if(File.Exists(target)) File.Delete(target); }
+    }
+
+    /// <summary>
+    /// "/choose" and "/reset" both force the selector to open even when a default program is saved.
+    /// </summary>
+    public static string DefaultToLaunch(string[] args)
+    {
+        foreach(string a in args)
+        {
+            if(string.Equals(a, "/choose", StringComparison.OrdinalIgnoreCase)
+            || string.Equals(a, "/reset", StringComparison.OrdinalIgnoreCase))
+                return "";
+        }
+        return ReadDefault();
+    }
+
+    public static void Launch(string file, string args)
+    {
+        // Only the three listed programs and the suite itself can be started, so a value from the
+        // settings file or a caller cannot name another executable.
+        if(!Known(file) && file!="LiteSuite.exe") throw new ArgumentException("Unknown program");
+        string path=Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
+        if(!File.Exists(path)) throw new FileNotFoundException("Programmi fail puudub. Paigalda Lite Suite uuesti.", path);
+        Process.Start(new ProcessStartInfo(path,args){WorkingDirectory=AppDomain.CurrentDomain.BaseDirectory,UseShellExecute=true});
+    }
+
+    public static string Shortcut(string file, string desktop)
+    {
+        if(!Known(file) && file!="LiteSuite.exe") throw new ArgumentException("Unknown program");
+        string stem=Path.GetFileNameWithoutExtension(file);
+        // Same naming rule as in RemoveOwnedShortcuts; the two must stay in step.
+        string display=stem=="LiteSuite"?"Lite Suite":stem.Replace("Lite"," Lite");
+        string path=Path.Combine(AppDomain.CurrentDomain.BaseDirectory,file);
+        if(!File.Exists(path)) throw new FileNotFoundException("Programmi fail puudub.", path);
+        string icon=Path.Combine(AppDomain.CurrentDomain.BaseDirectory,stem+"_v1_1.ico");
+        string shortcut=Path.Combine(desktop,display+".lnk");
+        object shell=null,link=null;
+        try{
+            shell=Activator.CreateInstance(Type.GetTypeFromProgID("WScript.Shell"));
+            link=shell.GetType().InvokeMember("CreateShortcut",System.Reflection.BindingFlags.InvokeMethod,null,shell,new object[]{shortcut});
+            // CreateShortcut opens an existing .lnk or prepares a new one; for a new file
+            // TargetPath reads empty, so the comparison below only matters when File.Exists is
+            // true.
+            string existingTarget=Convert.ToString(link.GetType().InvokeMember("TargetPath",System.Reflection.BindingFlags.GetProperty,null,link,null));
+            // A shortcut with this name that points elsewhere is left alone and the " (Lite
+            // Suite)" name is tried instead; if that one also exists with another target, the
+            // method throws rather than overwrite either.
+            if(File.Exists(shortcut) && !string.Equals(existingTarget,path,StringComparison.OrdinalIgnoreCase)){
+                // The first link object is released before it is replaced, so the finally block
+                // only has to release the one still held.
+                Marshal.FinalReleaseComObject(link); link=null;
+                shortcut=Path.Combine(desktop,display+" (Lite Suite).lnk");
+                link=shell.GetType().InvokeMember("CreateShortcut",System.Reflection.BindingFlags.InvokeMethod,null,shell,new object[]{shortcut});
+                string altTarget=Convert.ToString(link.GetType().InvokeMember("TargetPath",System.Reflection.BindingFlags.GetProperty,null,link,null));
+                if(File.Exists(shortcut) && !string.Equals(altTarget,path,StringComparison.OrdinalIgnoreCase))
+                    throw new IOException("Samanimeline otsetee on juba olemas: " + shortcut);
+            }
+            foreach(string[] property in new string[][]{new string[]{"TargetPath",path},
+                new string[]{"WorkingDirectory",AppDomain.CurrentDomain.BaseDirectory},
+                new string[]{"IconLocation",(File.Exists(icon)?icon:path)+",0"},
+                new string[]{"Description",display+" · JaldaNor OÜ"}})
+                link.GetType().InvokeMember(property[0],System.Reflection.BindingFlags.SetProperty,null,link,new object[]{property[1]});
+            link.GetType().InvokeMember("Save",System.Reflection.BindingFlags.InvokeMethod,null,link,null);
+            return shortcut;
+        }finally{
+            if(link!=null) Marshal.FinalReleaseComObject(link);
+            if(shell!=null) Marshal.FinalReleaseComObject(shell);
+        }
+    }
+
+    public static string SettingsPath=Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),"JaldaNor","LiteSuite","startup.xml");
+    public static readonly string[] Programs={"FilamentLite.exe","WorkshopLite.exe","TelriVel.exe"};
+}
+
+public class SuiteWindow : Form
+{
+    ComboBox language;
+    FlowLayoutPanel cards;
+    Label title;
+    Label intro;
+    Label note;
+    CheckBox remember;
+    string[] names={"Filament Lite","Workshop Lite","TelriVel"};
+    string[] files={"FilamentLite.exe","WorkshopLite.exe","TelriVel.exe"};
+    string[,] descriptions={
+        {"Filamentide ladu, poolid, kulu ja QR-kleepsud.","Tööde vastuvõtt, varuosad, remondijuhendid ja hooldusajalugu.","Autotöökoda: VIN, registrinumber, mudel, läbisõit ja remont."},
+        {"Filament inventory, spools, usage and QR labels.","Repair jobs, spare parts, repair guides and service history.","Auto workshop: VIN, registration, model, mileage and repairs."},
+        {"Склад филамента, катушки, расход и QR-этикетки.","Приём в ремонт, запчасти, руководства по ремонту и история обслуживания.","Автосервис: VIN, госномер, модель, пробег и ремонт."}
+    };
+
+    /// <summary>
+    /// Selects text by the combo index: 1 English, 2 Russian, anything else Estonian.
+    /// </summary>
+    string Pick(string et, string en, string ru)
+    {
+        return language.SelectedIndex==1 ? en : language.SelectedIndex==2 ? ru : et;
+    }
+
+    public SuiteWindow()
+    {
+        Text="JaldaNor · Lite Suite " + SuiteSupport.BundleVersion;
+        Icon=System.Drawing.Icon.ExtractAssociatedIcon(typeof(SuiteWindow).Assembly.Location);
+        ClientSize=new Size(900,850);
+        MinimumSize=new Size(720,600);
+        // Height is taken after ClientSize so it includes the window frame; it is then clamped to
+        // the primary screen's working area.
+        int requestedHeight=Height;
+        Rectangle workingArea=Screen.PrimaryScreen.WorkingArea;
+        Height=Math.Min(requestedHeight, workingArea.Height);
+        AutoScaleMode=AutoScaleMode.None;
+        StartPosition=FormStartPosition.CenterScreen;
+        Font=new Font("Segoe UI",10);
+        BackColor=Color.FromArgb(242,245,249);
+
+        TableLayoutPanel root=new TableLayoutPanel{Dock=DockStyle.Fill,Padding=new Padding(30),ColumnCount=1,RowCount=6};
+        Controls.Add(root);
+        root.RowStyles.Add(new RowStyle(SizeType.Absolute,42));
+        root.RowStyles.Add(new RowStyle(SizeType.Absolute,66));
+        root.RowStyles.Add(new RowStyle(SizeType.Absolute,70));
+        root.RowStyles.Add(new RowStyle(SizeType.Absolute,44));
+        root.RowStyles.Add(new RowStyle(SizeType.Percent,100));
+        root.RowStyles.Add(new RowStyle(SizeType.Absolute,80));
+
+        language=new ComboBox{DropDownStyle=ComboBoxStyle.DropDownList,Width=160};
+        language.Items.AddRange(new object[]{"Eesti","English","Русский"});
+        FlowLayoutPanel top=new FlowLayoutPanel{Dock=DockStyle.Fill};
+        top.Controls.Add(language);
+        Button legal=new Button{Text="Litsents / License / Лицензия",AutoSize=true};
+        legal.Click += delegate { ShowLegal(); };
+        top.Controls.Add(legal);
+        root.Controls.Add(top);
+
+        title=new Label{Dock=DockStyle.Fill,Font=new Font("Segoe UI",24,FontStyle.Bold),ForeColor=Color.FromArgb(22,40,65)};
+        root.Controls.Add(title);
+        intro=new Label{Dock=DockStyle.Fill};
+        root.Controls.Add(intro);
+        remember=new CheckBox{Dock=DockStyle.Fill};
+        root.Controls.Add(remember);
+
+        cards=new FlowLayoutPanel{Dock=DockStyle.Fill,FlowDirection=FlowDirection.TopDown,WrapContents=false,AutoScroll=true};
+        // Cards follow the panel width minus 24 for the vertical scroll bar, but never go below
+        // 610 so the right-anchored button keeps room.
+        cards.SizeChanged += delegate {
+            foreach(Control control in cards.Controls) control.Width=Math.Max(610,cards.ClientSize.Width-24);
+        };
+        root.Controls.Add(cards);
+        note=new Label{Dock=DockStyle.Fill,ForeColor=Color.FromArgb(75,88,104)};
+        root.Controls.Add(note);
+
+        language.SelectedIndexChanged += delegate { RefreshText(); };
+        // Any other or missing /language value leaves Estonian; the last matching argument wins.
+        int idx=0;
+        foreach(string a in Environment.GetCommandLineArgs())
+        {
+            if(a=="/language=1033") idx=1;
+            else if(a=="/language=1049") idx=2;
+        }
+        // Setting the index fires SelectedIndexChanged, which builds all text and cards for the
+        // first time.
+        language.SelectedIndex=idx;
+    }
+
+    void RefreshText()
+    {
+        remember.Text=Pick("Edaspidi ava kohe valitud programm","Open the selected program directly next time","В дальнейшем сразу открывать выбранную программу");
+        title.Text=Pick("Vali oma programm","Choose your program","Выберите программу");
+        intro.Text=Pick("Kolm tasuta programmi ühes paketis. Workshop Lite 1.28 · TelriVel 1.30 · Filament Lite 1.6.","Three free programs in one package. Workshop Lite 1.28 · TelriVel 1.30 · Filament Lite 1.6.","Три бесплатные программы. Workshop Lite 1.28 · TelriVel 1.30 · Filament Lite 1.6.");
+        note.Text=Pick("Tasuta ka ettevõttele. Prooviperioodi ega aktiveerimist pole.\nTeise programmi saad igal ajal valida ka programmi „Teave” aknast.","Free for business use too. No trial period or activation.\nYou can also open this selector from each program’s About window.","Бесплатно и для бизнеса. Нет пробного периода и активации.\nВыбор доступен также в окне «О программе» каждого приложения.");
+        // Old cards are removed and disposed before rebuilding, since a language change recreates
+        // every card with new text.
+        while(cards.Controls.Count>0){
+            Control old=cards.Controls[0];
+            cards.Controls.Remove(old); old.Dispose();
+        }
+        for(int i=0;i<3;i++){
+            // A copy of the loop variable is captured so each click handler keeps its own card
+            // index.
+            int index=i;
+            Panel card=new Panel{Width=820,Height=134,BackColor=Color.White,Margin=new Padding(0,0,0,12)};
+            string iconPath=Path.Combine(AppDomain.CurrentDomain.BaseDirectory,Path.GetFileNameWithoutExtension(files[i])+"_v1_1.ico");
+            if(File.Exists(iconPath)){
+                // The Icon is disposed after ToBitmap, which gives the PictureBox its own bitmap.
+                using(Icon icon=new Icon(iconPath,48,48))
+                card.Controls.Add(new PictureBox{Image=icon.ToBitmap(),Location=new Point(18,9),Size=new Size(44,44),SizeMode=PictureBoxSizeMode.Zoom});
+            }
+            card.Controls.Add(new Label{Text=names[i],Font=new Font("Segoe UI",15,FontStyle.Bold),Location=new Point(78,12),Size=new Size(510,42),Anchor=AnchorStyles.Top|AnchorStyles.Left|AnchorStyles.Right});
+            card.Controls.Add(new Label{Text=descriptions[language.SelectedIndex,i],Location=new Point(18,54),Size=new Size(650,44),Anchor=AnchorStyles.Top|AnchorStyles.Left|AnchorStyles.Right});
+            Button open=new Button{Text=Pick("Ava →","Open →","Открыть →"),Location=new Point(695,32),Size=new Size(104,44),Anchor=AnchorStyles.Top|AnchorStyles.Right,BackColor=Color.FromArgb(30,93,125),ForeColor=Color.White,FlatStyle=FlatStyle.Flat};
+            open.Click += delegate {
+                // The language codes follow the combo order Estonian, English, Russian, matching
+                // the /language values read in the constructor.
+                try{string[] codes={"1061","1033","1049"};SuiteSupport.Launch(files[index],"/language="+codes[language.SelectedIndex]);
+                    // The default is saved and the window closed only after a successful launch,
+                    // so a failed start keeps the previous choice.
+                    if(remember.Checked){SuiteSupport.SetDefault(files[index]);Close();}}
+                catch(Exception ex){MessageBox.Show(this,ex.Message,Text,MessageBoxButtons.OK,MessageBoxIcon.Error);}
+            };
+            LinkLabel shortcut=new LinkLabel{Text=Pick("Loo töölauale otsetee","Create desktop shortcut","Создать ярлык на рабочем столе"),Location=new Point(18,100),Size=new Size(580,30)};
+            shortcut.Click += delegate {
+                try{SuiteSupport.Shortcut(files[index],Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
+                    MessageBox.Show(this,Pick("Otsetee on töölaual.","Shortcut created on the desktop.","Ярлык создан на рабочем столе."),Text);}
+                catch(Exception ex){MessageBox.Show(this,ex.Message,Text);}
+            };
+            card.Controls.Add(shortcut); card.Controls.Add(open); cards.Controls.Add(card);
+            card.Width=Math.Max(610,cards.ClientSize.Width-24);
+        }
+    }
+
+    void ShowLegal()
+    {
+        using(Form f=new Form{Text=Pick("Litsents ja andmekaitse","License and privacy","Лицензия и защита данных"),Size=new Size(780,650),StartPosition=FormStartPosition.CenterParent}){
+        TabControl tabs=new TabControl{Dock=DockStyle.Fill};f.Controls.Add(tabs);
+        // Estonian texts use their own file names; the other languages follow LICENSE_ and
+        // PRIVACY_ with the language code.
+        string lang=new string[]{"ET","EN","RU"}[language.SelectedIndex];
+        string[][] pages={
+            new string[]{Pick("Litsents","License","Лицензия"), lang=="ET"?"LITSENTS_ET.txt":"LICENSE_"+lang+".txt"},
+            new string[]{Pick("Andmekaitse","Privacy","Защита данных"), lang=="ET"?"PRIVAATSUS_ET.txt":"PRIVACY_"+lang+".txt"},
+            new string[]{Pick("Komponendid","Components","Компоненты"),"THIRD_PARTY.txt"}
+        };
+        foreach(string[] pageInfo in pages){TabPage page=new TabPage(pageInfo[0]);
+            // Resource names carry the "SuiteLegal." prefix, so each text file must be embedded
+            // under that name.
+            using(Stream stream=typeof(SuiteWindow).Assembly.GetManifestResourceStream("SuiteLegal."+pageInfo[1]))
+            using(StreamReader r=new StreamReader(stream))
+            page.Controls.Add(new TextBox{Dock=DockStyle.Fill,Multiline=true,ReadOnly=true,ScrollBars=ScrollBars.Vertical,Text=r.ReadToEnd().Replace("\r\n","\n").Replace("\n",Environment.NewLine),Font=new Font("Segoe UI",10)});
+            tabs.TabPages.Add(page);}
+        f.ShowDialog(this);
+        }
+    }
+
+    [STAThread]
+    public static void Main()
+    {
+        Application.EnableVisualStyles();
+        Application.SetCompatibleTextRenderingDefault(false);
+        string[] rawArgs=Environment.GetCommandLineArgs();
+        // Shortcut work runs without a window and reports failure only through the exit code.
+        if(Array.IndexOf(rawArgs,"/create-suite-shortcut")>=0){
+            try{SuiteSupport.Shortcut("LiteSuite.exe",Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));}
+            catch{Environment.ExitCode=1;}
+            return;
+        }
+        if(Array.IndexOf(rawArgs,"/remove-shortcuts")>=0){
+            try{SuiteSupport.RemoveOwnedShortcuts(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));}
+            catch{Environment.ExitCode=1;}
+            return;
+        }
+        // The reset runs before DefaultToLaunch reads settings, so a saved default is already
+        // cleared when the window opens.
+        foreach(string arg in Environment.GetCommandLineArgs())
+            if(arg=="/reset"){try{SuiteSupport.SetDefault("");}catch(Exception ex){MessageBox.Show(ex.Message);}}
+        string defaultProgram=SuiteSupport.DefaultToLaunch(Environment.GetCommandLineArgs());
+        if(defaultProgram!="")
+        {
+            try{SuiteSupport.Launch(defaultProgram,"");}
+            catch(Exception ex){MessageBox.Show(ex.Message,"Lite Suite");}
+            return;
+        }
+        // The named mutex lives for the whole message loop; GC.KeepAlive stops it from being
+        // collected early.
+        using(Mutex mutex=new Mutex(false,@"Local\JaldaNor.LiteSuite.App"))
+        { Application.Run(new SuiteWindow()); GC.KeepAlive(mutex); }
+    }
+}
