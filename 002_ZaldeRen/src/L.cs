@@ -299,7 +299,7 @@ namespace ZaldeRen
             Add("Kliendi ajalugu – {0}", "Customer history – {0}", "История клиента — {0}");
             Add("Hooldusajalugu – {0}", "Service history – {0}", "История обслуживания — {0}");
             Add("Sellel masinal pole tehase seerianumbrit.", "This machine has no manufacturer serial number.", "У этого оборудования нет серийного номера производителя.");
-            Add("SN", "S/N", "Серийный №");
+            Add("S/N", "S/N", "Серийный №");
             Add("Tehtud", "Work performed", "Выполнено");
             Add("Hind", "Price", "Цена");
             Add("Vali varuosa.", "Select a part.", "Выберите запчасть.");
