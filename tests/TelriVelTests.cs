@@ -11,19 +11,7 @@ public class TelriVelTests
 {
     public TelriVelTests() { Store.Data = new WorkshopData(); }
 
-    // Mono has no PresentationCore, and LabelContent keeps its drawn QR in a DrawingImage field, so
-    // the class would not load. An empty assembly of that name holding the one type lets the class
-    // load; the payload code itself never touches it.
-    static TelriVelTests()
-    {
-        AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
-        {
-            if (!args.Name.StartsWith("PresentationCore,")) return null;
-            var assembly = System.Reflection.Emit.AssemblyBuilder.DefineDynamicAssembly(new System.Reflection.AssemblyName("PresentationCore"), System.Reflection.Emit.AssemblyBuilderAccess.Run);
-            assembly.DefineDynamicModule("PresentationCore").DefineType("System.Windows.Media.DrawingImage", System.Reflection.TypeAttributes.Public).CreateType();
-            return assembly;
-        };
-    }
+    static TelriVelTests() { PresentationCoreNames.Install(); }
 
     static Machine Car(string tr, string vin, string registration) => new Machine { TrNo = tr, SerialNo = vin, Registration = registration, Client = "Mari Maasikas", Phone = "5123 4567", DateIn = "01.02.2026", Manufacturer = "Toyota", Model = "Corolla" };
 

@@ -156,10 +156,10 @@ namespace WorkshopLiteWpf
                 }
 
                 foreach (string resource in Assembly.GetExecutingAssembly().GetManifestResourceNames()
-                    .Where(delegate(string x) { return x.StartsWith("Legal.", StringComparison.Ordinal); }))
+                    .Where(delegate(string x) { return x.StartsWith("SuiteLegal.", StringComparison.Ordinal); }))
                 {
-                    // Substring(6) removes the "Legal." prefix from the resource name.
-                    string target = BackupFiles.Child(staging, "legal\\" + resource.Substring(6));
+                    // Substring(11) removes the "SuiteLegal." prefix from the resource name.
+                    string target = BackupFiles.Child(staging, "legal\\" + resource.Substring(11));
                     Directory.CreateDirectory(Path.GetDirectoryName(target));
                     using (Stream source = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource))
                     using (MemoryStream bytes = new MemoryStream())

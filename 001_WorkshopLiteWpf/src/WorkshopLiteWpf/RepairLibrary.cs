@@ -18,7 +18,7 @@ public class RepairLibrary : Grid {
         Margin = new Thickness(16); RowDefinitions.Add(new RowDefinition { Height=GridLength.Auto });
         RowDefinitions.Add(new RowDefinition());
         DockPanel bar = new DockPanel { LastChildFill=true };
-        var add = Ui.Button("Lisa remondijuhis", true), edit = Ui.Button("Muuda juhist", false);
+        Button add = Ui.Button("Lisa remondijuhis", true), edit = Ui.Button("Muuda juhist", false);
         DockPanel.SetDock(add, Dock.Right); DockPanel.SetDock(edit, Dock.Right); bar.Children.Add(add); bar.Children.Add(edit);
         var label = new TextBlock { Text=L.T("Otsi:")+" ", VerticalAlignment=VerticalAlignment.Center, Margin=new Thickness(0,0,8,0) };
         DockPanel.SetDock(label, Dock.Left); bar.Children.Add(label);
@@ -96,7 +96,7 @@ public class RepairGuideEditor : Window {
         WindowStartupLocation=WindowStartupLocation.CenterOwner; Background=Ui.Bg;
         DockPanel root=new DockPanel { Margin=new Thickness(20) }; Content=root;
         StackPanel actions=new StackPanel { Orientation=Orientation.Horizontal, HorizontalAlignment=System.Windows.HorizontalAlignment.Right, Margin=new Thickness(0,14,0,0) };
-        var save=Ui.Button("Salvesta",true), close=Ui.Button("Loobu",false); actions.Children.Add(close); actions.Children.Add(save);
+        Button save=Ui.Button("Salvesta",true), close=Ui.Button("Loobu",false); actions.Children.Add(close); actions.Children.Add(save);
         DockPanel.SetDock(actions, Dock.Bottom); root.Children.Add(actions);
         StackPanel stack=new StackPanel(); root.Children.Add(new ScrollViewer { Content=stack, VerticalScrollBarVisibility=ScrollBarVisibility.Auto });
         title.Text=guide==null?"":guide.Title; model.Text=guide==null?"":guide.Model; fault.Text=guide==null?"":guide.Fault;
