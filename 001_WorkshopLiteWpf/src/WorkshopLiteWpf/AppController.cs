@@ -18,7 +18,8 @@ namespace WorkshopLiteWpf
         private readonly TabControl tabs;
         private readonly TabItem guidesTab;
         private readonly ComboBox languageSelector;
-        private readonly TextBlock backupStatus;
+        private readonly TextBlock backupStatus, warehouseValue;
+        private readonly DataGrid gridIn, gridParts, gridOut, gridDebtors;
         public bool LanguageChangeRequested;
 
         public AppController()
@@ -91,6 +92,105 @@ namespace WorkshopLiteWpf
    </Grid>
   </Border>
   <TabControl Grid.Row='1' x:Name='MainTabs' Margin='18,14,18,10' Background='{DynamicResource PanelBg}'>
+   <TabItem Header='Masinad sees'>
+    <Grid Margin='12'>
+     <Grid.RowDefinitions><RowDefinition Height='Auto'/><RowDefinition Height='*'/></Grid.RowDefinitions>
+     <WrapPanel Grid.Row='0' Margin='0,0,0,10'>
+      <Button x:Name='AddMachine' Content='Lisa masin' Style='{StaticResource PrimaryButton}'/>
+      <Button x:Name='EditMachine' Content='Muuda'/>
+      <Button x:Name='UsedParts' Content='Kasutatud varuosad'/>
+      <Button x:Name='OutMachine' Content='Väljasta kliendile'/>
+      <Button x:Name='PrintIntake' Content='Prindi vastuvõtuleht A4'/>
+      <Button x:Name='DeleteMachine' Content='Kustuta' Style='{StaticResource DangerButton}'/>
+     </WrapPanel>
+     <DataGrid Grid.Row='1' x:Name='GridIn' RowHeight='64'>
+      <DataGrid.Columns>
+       <DataGridTemplateColumn Header='Pilt' Width='78' CanUserSort='False'><DataGridTemplateColumn.CellTemplate><DataTemplate><Image Source='{Binding Thumbnail}' ToolTip='{Binding PictureTitle}' Width='68' Height='54' Stretch='Uniform'/></DataTemplate></DataGridTemplateColumn.CellTemplate></DataGridTemplateColumn>
+       <DataGridTextColumn Header='TR nr' Binding='{Binding TrNo}' Width='120'/>
+       <DataGridTextColumn Header='Sisse' Binding='{Binding DateIn}' Width='95'/>
+       <DataGridTextColumn Header='Klient' Binding='{Binding Client}' Width='160'/>
+       <DataGridTextColumn Header='Telefon' Binding='{Binding Phone}' Width='125'/>
+       <DataGridTextColumn Header='Masin' Binding='{Binding Machine}' Width='200'/>
+       <DataGridTextColumn Header='Tehase seerianumber' Binding='{Binding SerialNo}' Width='150'/>
+       <DataGridTextColumn Header='Staatus' Binding='{Binding Status}' Width='130'/>
+       <DataGridTextColumn Header='Vea kirjeldus' Binding='{Binding Fault}' Width='230'/>
+       <DataGridTextColumn Header='Tehtud töö' Binding='{Binding DoneWork}' Width='230'/>
+       <DataGridTextColumn Header='Eeldatav hind' Binding='{Binding Price}' Width='140'/>
+      </DataGrid.Columns>
+     </DataGrid>
+    </Grid>
+   </TabItem>
+   <TabItem Header='Ladu'>
+    <Grid Margin='12'>
+     <Grid.RowDefinitions><RowDefinition Height='Auto'/><RowDefinition Height='Auto'/><RowDefinition Height='*'/></Grid.RowDefinitions>
+     <WrapPanel Grid.Row='0' Margin='0,0,0,8'>
+      <Button x:Name='AddPart' Content='Lisa varuosa' Style='{StaticResource PrimaryButton}'/>
+      <Button x:Name='EditPart' Content='Muuda'/>
+      <Button x:Name='PartImage' Content='Lisa / muuda pilt'/>
+      <Button x:Name='StockChange' Content='Lao muutus'/>
+      <Button x:Name='DeletePart' Content='Kustuta' Style='{StaticResource DangerButton}'/>
+     </WrapPanel>
+     <TextBlock Grid.Row='1' x:Name='WarehouseValue' FontWeight='SemiBold' Foreground='{DynamicResource TextMain}' TextWrapping='Wrap' Margin='0,0,0,9'/>
+     <DataGrid Grid.Row='2' x:Name='GridParts' RowHeight='68'>
+      <DataGrid.Columns>
+       <DataGridTemplateColumn Header='Pilt' Width='78' CanUserSort='False'><DataGridTemplateColumn.CellTemplate><DataTemplate><Image Source='{Binding ImageSource}' Width='56' Height='56' Stretch='Uniform'/></DataTemplate></DataGridTemplateColumn.CellTemplate></DataGridTemplateColumn>
+       <DataGridTextColumn Header='Varuosa' Binding='{Binding Name}' Width='180'/>
+       <DataGridTextColumn Header='Kategooria' Binding='{Binding Category}' Width='120'/>
+       <DataGridTextColumn Header='Tootja' Binding='{Binding Manufacturer}' Width='140'/>
+       <DataGridTextColumn Header='Asukoht' Binding='{Binding Location}' Width='115'/>
+       <DataGridTextColumn Header='Tarnija' Binding='{Binding Supplier}' Width='130'/>
+       <DataGridTextColumn Header='Kood' Binding='{Binding PartNo}' Width='135'/>
+       <DataGridTextColumn Header='Sobivus' Binding='{Binding Fits}' Width='*'/>
+       <DataGridTextColumn Header='Jääk' Binding='{Binding Stock}' Width='70'/>
+       <DataGridTextColumn Header='Sisseost' Binding='{Binding PurchasePrice}' Width='115'/>
+       <DataGridTextColumn Header='Müük' Binding='{Binding SellPrice}' Width='105'/>
+       <DataGridTextColumn Header='Min' Binding='{Binding MinStock}' Width='65'/>
+      </DataGrid.Columns>
+     </DataGrid>
+    </Grid>
+   </TabItem>
+   <TabItem Header='Väljastatud masinad'>
+    <Grid Margin='12'>
+     <Grid.RowDefinitions><RowDefinition Height='Auto'/><RowDefinition Height='*'/></Grid.RowDefinitions>
+     <WrapPanel Grid.Row='0' Margin='0,0,0,10'>
+      <Button x:Name='Delivery' Content='Väljastusandmed'/>
+      <Button x:Name='DeleteOut' Content='Kustuta' Style='{StaticResource DangerButton}'/>
+     </WrapPanel>
+     <DataGrid Grid.Row='1' x:Name='GridOut' RowHeight='42'>
+      <DataGrid.Columns>
+       <DataGridTextColumn Header='TR nr' Binding='{Binding TrNo}' Width='120'/>
+       <DataGridTextColumn Header='Välja' Binding='{Binding DateOut}' Width='95'/>
+       <DataGridTextColumn Header='Klient' Binding='{Binding Client}' Width='165'/>
+       <DataGridTextColumn Header='Masin' Binding='{Binding Machine}' Width='210'/>
+       <DataGridTextColumn Header='Tehase seerianumber' Binding='{Binding SerialNo}' Width='150'/>
+       <DataGridTextColumn Header='Lõpphind' Binding='{Binding Price}' Width='130'/>
+       <DataGridTextColumn Header='Makstud' Binding='{Binding Paid}' Width='100'/>
+       <DataGridTextColumn Header='Makseviis' Binding='{Binding PaymentMethod}' Width='140'/>
+       <DataGridTextColumn Header='Väljastusviis' Binding='{Binding DeliveryMethod}' Width='*'/>
+      </DataGrid.Columns>
+     </DataGrid>
+    </Grid>
+   </TabItem>
+   <TabItem Header='Võlglased'>
+    <Grid Margin='14'>
+     <Grid.RowDefinitions><RowDefinition Height='Auto'/><RowDefinition Height='*'/></Grid.RowDefinitions>
+     <WrapPanel Grid.Row='0' Margin='0,0,0,12'>
+      <Button x:Name='AddDebtor' Content='Lisa klient' Style='{StaticResource PrimaryButton}'/>
+      <Button x:Name='EditDebtor' Content='Muuda'/>
+      <Button x:Name='DeleteDebtor' Content='Eemalda nimekirjast'/>
+     </WrapPanel>
+     <DataGrid x:Name='GridDebtors' Grid.Row='1'>
+      <DataGrid.Columns>
+       <DataGridTextColumn Header='Klient' Binding='{Binding Client}' Width='160'/>
+       <DataGridTextColumn Header='Telefon' Binding='{Binding Phone}' Width='140'/>
+       <DataGridTextColumn Header='Firma nimi' Binding='{Binding Company}' Width='180'/>
+       <DataGridTextColumn Header='Staatus' Binding='{Binding State}' Width='170'/>
+       <DataGridTextColumn Header='Märkused' Binding='{Binding Notes}' Width='*'/>
+       <DataGridTextColumn Header='Lisatud' Binding='{Binding AddedAt}' Width='110'/>
+      </DataGrid.Columns>
+     </DataGrid>
+    </Grid>
+   </TabItem>
    <TabItem x:Name='GuidesTab' Header='Remondijuhised'/>
   </TabControl>
   <Border Grid.Row='2' Background='{DynamicResource PanelBg}' BorderBrush='#E0E5EB' BorderThickness='0,1,0,0'>
@@ -120,6 +220,20 @@ namespace WorkshopLiteWpf
             guidesTab.Content = new RepairLibrary();
             languageSelector = (ComboBox)win.FindName("LanguageSelector");
             backupStatus = (TextBlock)win.FindName("BackupStatus");
+            warehouseValue = (TextBlock)win.FindName("WarehouseValue");
+            gridIn = (DataGrid)win.FindName("GridIn");
+            gridParts = (DataGrid)win.FindName("GridParts");
+            gridOut = (DataGrid)win.FindName("GridOut");
+            gridDebtors = (DataGrid)win.FindName("GridDebtors");
+            Hook("AddMachine", AddMachine); Hook("EditMachine", EditMachine); Hook("UsedParts", UsedParts);
+            Hook("OutMachine", Release); Hook("PrintIntake", PrintIntake); Hook("DeleteMachine", DeleteInside);
+            Hook("AddPart", (s, e) => EditPart(new Part { Stock = 1, MinStock = 1 })); Hook("EditPart", (s, e) => EditPart(SelectedPart()));
+            Hook("PartImage", ChangePartImage); Hook("StockChange", ChangeStock); Hook("DeletePart", DeletePart);
+            Hook("Delivery", Delivery); Hook("DeleteOut", DeleteOutgoing);
+            Hook("AddDebtor", (s, e) => EditDebtor(true)); Hook("EditDebtor", (s, e) => EditDebtor(false)); Hook("DeleteDebtor", DeleteDebtor);
+            // Double-click fires even with no row under the cursor; EditMachine then shows the
+            // selection hint.
+            gridIn.MouseDoubleClick += (s, e) => EditMachine(null, null);
             Hook("SettingsButton", (s, e) => new SettingsWindow(ThemeIndex(), SetTheme, Backup, Restore, About, ShowTrash, Diagnostics, () => new BackupSettingsWindow(Program.Backups) { Owner = win }.ShowDialog()) { Owner = win }.ShowDialog());
             // SelectedIndex is set before LanguageChanged is attached, so restoring the saved
             // language at startup does not count as a user change and close the window.
@@ -135,7 +249,148 @@ namespace WorkshopLiteWpf
         private void Hook(string name, RoutedEventHandler h) { ((Button)win.FindName(name)).Click += h; }
         public bool? ShowDialog() { return win.ShowDialog(); }
         public void RefreshBackupStatus() { backupStatus.Text = Program.Backups.Detail; backupStatus.ToolTip = Program.Backups.Detail; }
-        private void RefreshAll() { }
+        private void RefreshAll()
+        {
+            gridIn.ItemsSource = Store.Data.Machines.Where(x => !x.Archived && !x.Deleted).OrderByDescending(x => x.TrNo).Select(x => new MachineRow {
+                Id = x.Id, Thumbnail = MachineArt.Create(x.PictureKind), PictureTitle = L.T(MachineArt.Names[Array.IndexOf(MachineArt.Keys, MachineArt.Normalize(x.PictureKind))]),
+                TrNo = x.TrNo, DateIn = x.DateIn, Client = x.Client, Phone = x.Phone, Machine = (x.Manufacturer + " " + x.Model).Trim(), SerialNo = x.SerialNo,
+                Status = L.T(x.Status), Fault = x.Fault, DoneWork = x.DoneWork, Price = Ui.Money(x.TotalEstimate) }).ToList();
+            // The total is over every part that is not deleted, as in TelriVel's warehouse.
+            warehouseValue.Text = L.F("Kogu lao väärtus · sisseost: {0} · müük: {1}", Ui.Money(Store.InventoryPurchaseValue), Ui.Money(Store.InventorySaleValue));
+            gridParts.ItemsSource = Store.Data.Parts.Where(x => !x.Deleted).OrderBy(x => x.Category).ThenBy(x => x.Manufacturer).ThenBy(x => x.Name).Select(x => new PartRow {
+                Id = x.Id, ImageSource = PartArt.ForPart(x, false), Name = x.Name, Category = x.Category, Manufacturer = x.Manufacturer, Location = x.Location, Supplier = x.Supplier,
+                PartNo = x.PartNo, Fits = x.Fits, Stock = x.Stock.ToString("0.##"), PurchasePrice = Ui.Money(x.PurchasePrice), SellPrice = Ui.Money(x.SellPrice), MinStock = x.MinStock.ToString("0.##") }).ToList();
+            gridOut.ItemsSource = Store.Data.Machines.Where(x => x.Archived && !x.Deleted).OrderByDescending(x => x.TrNo).Select(x => new OutRow {
+                Id = x.Id, TrNo = x.TrNo, DateOut = x.DateOut, Client = x.Client, Machine = (x.Manufacturer + " " + x.Model).Trim(), SerialNo = x.SerialNo,
+                Price = Ui.Money(x.FinalPrice), Paid = L.T(x.Paid ? "Jah" : "Ei"), PaymentMethod = L.T(x.PaymentMethod), DeliveryMethod = L.T(x.DeliveryMethod) }).ToList();
+            gridDebtors.ItemsSource = Store.Data.Debtors.ToList();
+        }
+
+        /// <summary>
+        /// Grid rows are display copies; the selected row's Id is looked up again in Store.Data so
+        /// edits apply to the stored record.
+        /// </summary>
+        private Machine SelectedIn() { var r = gridIn.SelectedItem as MachineRow; return r == null ? null : Store.Data.Machines.FirstOrDefault(x => x.Id == r.Id); }
+        private Machine SelectedOut() { var r = gridOut.SelectedItem as OutRow; return r == null ? null : Store.Data.Machines.FirstOrDefault(x => x.Id == r.Id); }
+        private Part SelectedPart() { var r = gridParts.SelectedItem as PartRow; return r == null ? null : Store.Data.Parts.FirstOrDefault(x => x.Id == r.Id); }
+        private void NeedSelection(string text) { MessageBox.Show(win, L.T(text), "Workshop Lite", MessageBoxButton.OK, MessageBoxImage.Information); }
+        private bool Confirm(string text) { return MessageBox.Show(win, text, L.T("Kinnita"), MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes; }
+
+        private void AddMachine(object s, RoutedEventArgs e)
+        {
+            // The number is taken before the dialog opens; cancelling discards the machine.
+            var m = new Machine { TrNo = Store.NextTr(), DateIn = DateTime.Now.ToString("dd.MM.yyyy"), Status = "Ootab" };
+            var dialog = new MachineEditWindow(m, true) { Owner = win };
+            if (dialog.ShowDialog() == true && dialog.Saved)
+            {
+                Store.Data.Machines.Add(m); Store.Save(); RefreshAll();
+                MessageBox.Show(win, L.F("Masin lisatud.\n\nTöö number: {0}", m.TrNo), "Workshop Lite", MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+        }
+        private void EditMachine(object s, RoutedEventArgs e)
+        {
+            var m = SelectedIn(); if (m == null) { NeedSelection("Vali masin."); return; }
+            var dialog = new MachineEditWindow(m, false) { Owner = win };
+            if (dialog.ShowDialog() == true && dialog.Saved) { Store.Save(); RefreshAll(); }
+        }
+        private void UsedParts(object s, RoutedEventArgs e)
+        {
+            var m = SelectedIn(); if (m == null) { NeedSelection("Vali masin."); return; }
+            new UsedPartsWindow(m) { Owner = win }.ShowDialog(); RefreshAll();
+        }
+        private void Release(object s, RoutedEventArgs e)
+        {
+            var m = SelectedIn(); if (m == null) { NeedSelection("Vali masin, mille annad välja."); return; }
+            var dialog = new ArchiveWindow(m) { Owner = win };
+            if (dialog.ShowDialog() == true && dialog.Saved) { Store.Save(); RefreshAll(); tabs.SelectedIndex = 2; }
+        }
+        private static IntakeRecord IntakeRecordFor(Machine m)
+        {
+            return new IntakeRecord { Number = m.TrNo, Date = m.DateIn, Client = m.Client, Company = m.Company, Phone = m.Phone,
+                Equipment = (m.Manufacturer + " " + m.Model).Trim(), Serial = m.SerialNo, Fault = m.Fault, Vehicle = false, Details = m.Intake ?? new IntakeDetails() };
+        }
+        private void PrintIntake(object s, RoutedEventArgs e)
+        {
+            var m = SelectedIn(); if (m == null) { NeedSelection("Vali masin."); return; }
+            var rec = IntakeRecordFor(m); var editor = new IntakeEditor(rec, rec.Details.Profile ?? Store.Data.IntakeProfile, L.Code) { Owner = win };
+            if (editor.ShowDialog() != true) return;
+            var oldProfile = Store.Data.IntakeProfile; var oldIntake = m.Intake;
+            // Memory is rolled back when the save fails, so it never holds changes that are not on disk.
+            try
+            {
+                if (editor.ProfileChanged) Store.Data.IntakeProfile = editor.Profile; m.Intake = editor.Details;
+                try { Store.Save(); }
+                catch { Store.Data.IntakeProfile = oldProfile; m.Intake = oldIntake; throw; }
+                rec = IntakeRecordFor(m);
+                SuitePrinting.Preview(win, SuitePrinting.Intake(rec, rec.Details.Profile ?? Store.Data.IntakeProfile, L.Code), L.T("Prindi vastuvõtuleht A4") + " · " + m.TrNo, L.Code);
+            }
+            catch (Exception ex) { MessageBox.Show(win, L.F("Printimine ebaõnnestus.\n{0}", ex.Message)); }
+        }
+        private void DeleteInside(object s, RoutedEventArgs e)
+        {
+            var m = SelectedIn(); if (m == null) { NeedSelection("Vali kustutatav masin."); return; }
+            if (!Confirm(L.F("Kas viia töö {0} prügikasti?\n\nKirje jääb taastatavaks. Lao koguseid praegu ei muudeta.", m.TrNo))) return;
+            ToTrash(m);
+        }
+        private void DeleteOutgoing(object s, RoutedEventArgs e)
+        {
+            var m = SelectedOut(); if (m == null) { NeedSelection("Vali kustutatav väljastatud masin."); return; }
+            if (!Confirm(L.F("Kas viia väljastatud töö {0} prügikasti?\n\nKirje jääb taastatavaks.", m.TrNo))) return;
+            ToTrash(m);
+        }
+        /// <summary>
+        /// DeletedWasArchived remembers the list the machine was in, so the trash can return it there.
+        /// </summary>
+        private void ToTrash(Machine m) { m.DeletedWasArchived = m.Archived; m.Deleted = true; m.DeletedAt = DateTime.Now.ToString("dd.MM.yyyy HH:mm"); Store.Save(); RefreshAll(); }
+        private void Delivery(object s, RoutedEventArgs e)
+        {
+            var m = SelectedOut(); if (m == null) { NeedSelection("Vali väljastatud masin."); return; }
+            // DeliveryWindow saves by itself.
+            if (new DeliveryWindow(m) { Owner = win }.ShowDialog() == true) RefreshAll();
+        }
+        private void EditPart(Part p)
+        {
+            if (p == null) { NeedSelection("Vali varuosa."); return; }
+            bool isNew = !Store.Data.Parts.Contains(p);
+            var dialog = new PartEditWindow(p) { Owner = win };
+            if (dialog.ShowDialog() == true && dialog.Saved) { if (isNew) Store.Data.Parts.Add(p); Store.Save(); RefreshAll(); }
+        }
+        private void ChangePartImage(object s, RoutedEventArgs e)
+        {
+            var p = SelectedPart(); if (p == null) { NeedSelection("Vali varuosa."); return; }
+            var dialog = new Microsoft.Win32.OpenFileDialog { Filter = L.T("Pildid|*.jpg;*.jpeg;*.png;*.bmp;*.gif|Kõik failid|*.*") };
+            if (dialog.ShowDialog(win) != true) return;
+            try { Store.EnsureFolders(); p.ImageFile = Store.ImportOptimizedImage(dialog.FileName, Store.ImageDir, "part"); Store.Save(); RefreshAll(); }
+            catch (Exception ex) { MessageBox.Show(win, ex.Message, "Workshop Lite"); }
+        }
+        private void ChangeStock(object s, RoutedEventArgs e)
+        {
+            var p = SelectedPart(); if (p == null) { NeedSelection("Vali varuosa."); return; }
+            string x = Prompt.Show(L.T("Muudatus (+ sisse / - välja)"), L.F("Lao muutus – {0}", p.Name), "1", win);
+            if (x == null) return;
+            // StockOperations refuses a change below zero and keeps the old stock if the save fails.
+            try { StockOperations.Adjust(p, Ui.DecimalValue(x)); } catch (Exception ex) { MessageBox.Show(win, ex.Message, "Workshop Lite", MessageBoxButton.OK, MessageBoxImage.Warning); }
+            RefreshAll();
+        }
+        private void DeletePart(object s, RoutedEventArgs e)
+        {
+            var p = SelectedPart(); if (p == null) { NeedSelection("Vali varuosa."); return; }
+            if (!Confirm(L.F("Kas viia varuosa „{0}” prügikasti?\n\nVaruosa jääb taastatavaks.", p.Name))) return;
+            p.Deleted = true; p.DeletedAt = DateTime.Now.ToString("dd.MM.yyyy HH:mm"); Store.Save(); RefreshAll();
+        }
+        private void EditDebtor(bool create)
+        {
+            var d = create ? new Debtor() : gridDebtors.SelectedItem as Debtor; if (d == null) { NeedSelection("Vali klient nimekirjast."); return; }
+            // A new entry joins the list only after the dialog confirms, so cancelling leaves nothing behind.
+            if (new DebtorEditWindow(d) { Owner = win }.ShowDialog() == true) { if (create) Store.Data.Debtors.Add(d); Store.Save(); RefreshAll(); }
+        }
+        private void DeleteDebtor(object s, RoutedEventArgs e)
+        {
+            var d = gridDebtors.SelectedItem as Debtor; if (d == null) { NeedSelection("Vali klient nimekirjast."); return; }
+            // The default button is No, so an accidental Enter keeps the entry.
+            if (MessageBox.Show(win, L.T("Kas eemaldada klient nimekirjast? Selle kirje hoiatusi enam ei näidata.") + "\n\n" + DebtorCheck.Describe(new[] { d }), L.T("Kinnita"), MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) != MessageBoxResult.Yes) return;
+            Store.Data.Debtors.Remove(d); Store.Save(); RefreshAll();
+        }
 
         /// <summary>
         /// Unless the window closes for a language change, a backup on close runs first; the
