@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -73,6 +74,23 @@ public class LauncherTests : IDisposable
             Assert.Equal("Programmi fail puudub. Paigalda Lite Suite uuesti.", isolated.LaunchMissing("FilamentLite.exe"));
         }
         finally { AppDomain.Unload(domain); }
+    }
+
+    // Needs a display: tests/run.sh runs under xvfb-run.
+    [Fact]
+    public void LanguageComboSwitchesEveryTextAndCard()
+    {
+        using (var window = new SuiteWindow())
+        {
+            T Field<T>(string name) => (T)typeof(SuiteWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+            var language = Field<System.Windows.Forms.ComboBox>("language");
+            Assert.Equal("Vali oma programm", Field<System.Windows.Forms.Label>("title").Text);
+            language.SelectedIndex = 2;
+            Assert.Equal("Выберите программу", Field<System.Windows.Forms.Label>("title").Text);
+            var cards = Field<System.Windows.Forms.FlowLayoutPanel>("cards");
+            Assert.Equal(3, cards.Controls.Count);
+            Assert.Contains(cards.Controls[0].Controls.Cast<System.Windows.Forms.Control>(), c => c.Text == "Открыть →");
+        }
     }
 
     [Fact]
