@@ -38,8 +38,17 @@ namespace WorkshopLiteWpf
 
         string Idle()
         {
-            if (Settings.LastSuccessUtc != DateTime.MinValue) return Texts.Get("lastSuccess") + " " + Settings.LastSuccessUtc.ToLocalTime().ToString("dd.MM.yyyy HH:mm") + (Settings.LastBackup != "" ? "\n" + Settings.LastBackup : "");
+            if (Settings.LastSuccessUtc != DateTime.MinValue) return Success(Settings.LastSuccessUtc, Settings.LastBackup);
             return Texts.Get(Settings.Enabled ? "waiting" : "off");
+        }
+
+        /// <summary>
+        /// The line BackupSettingsWindow looks for: the lastSuccess text, the local time and the
+        /// backup folder.
+        /// </summary>
+        static string Success(DateTime utc, string folder)
+        {
+            return Texts.Get("lastSuccess") + " " + utc.ToLocalTime().ToString("dd.MM.yyyy HH:mm") + (folder != "" ? "\n" + folder : "");
         }
 
         public void Start()
@@ -128,7 +137,7 @@ namespace WorkshopLiteWpf
                     Settings.LastSuccessUtc = now; Settings.LastBackup = result.Folder;
                     try { Settings.Save(); } catch (Exception saveError) { result.CleanupWarning = (result.CleanupWarning + " " + saveError.Message).Trim(); }
                 }
-                Detail = Texts.Get("lastSuccess") + " " + now.ToLocalTime().ToString("dd.MM.yyyy HH:mm") + "\n" + result.Folder + (result.CleanupWarning != "" ? "\n" + result.CleanupWarning : "");
+                Detail = Success(now, result.Folder) + (result.CleanupWarning != "" ? "\n" + result.CleanupWarning : "");
             }
             else
             {
