@@ -858,7 +858,7 @@ namespace ZaldeRen
             partInfo.Text=L.F("{0}\n\nKategooria: {1}\nTootja: {2}\nAsukoht: {3}\nTarnija: {4}\nKood: {5}\nSobivus: {6}\nLao jääk: {7} tk\nSisseost: {8}\nMüük: {9}\nMinimaalne jääk: {10}\n\n{11}",
                 p.Name,p.Category,p.Manufacturer,p.Location,p.Supplier,p.PartNo,p.Fits,p.Stock,Ui.Money(p.PurchasePrice),Ui.Money(p.SellPrice),p.MinStock,p.Notes);
         }
-        private void ShowOrderList(object s,RoutedEventArgs e){ShowTable(L.T("Ostunimekiri"),Store.Data.Parts.Where(x=>!x.Deleted && x.Stock<=x.MinStock).OrderBy(x=>x.Manufacturer).ThenBy(x=>x.Name).Select(x=>new{Category=x.Category,Part=x.Name,Manufacturer=x.Manufacturer,Location=x.Location,Supplier=x.Supplier,Code=x.PartNo,Stock=x.Stock,Minimum=x.MinStock,Fits=x.Fits}).ToList());}
+        private void ShowOrderList(object s,RoutedEventArgs e){ShowTable(L.T("Ostunimekiri"),Store.Data.Parts.Where(x=>!x.Deleted && x.Stock<=x.MinStock).OrderBy(x=>x.Manufacturer).ThenBy(x=>x.Name).Select(x=>new{Kategooria=x.Category,Varuosa=x.Name,Tootja=x.Manufacturer,Asukoht=x.Location,Tarnija=x.Supplier,Kood=x.PartNo,Jääk=x.Stock,Min=x.MinStock,Sobivus=x.Fits}).ToList());}
         private void EditPayment(object s,RoutedEventArgs e){var m=SelectedOut(); if(m==null){ NeedSelection("Vali väljastatud masin.");return;} var win=new PaymentWindow(m){Owner=this.win}; if(win.ShowDialog()==true && win.Saved){ Store.Save(); RefreshAll(); }}
         private void Search(object s,RoutedEventArgs e){
             string q=(searchBox.Text??"").Trim().ToLowerInvariant();

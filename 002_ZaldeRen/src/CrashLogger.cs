@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -17,7 +16,6 @@ namespace ZaldeRen
         {
             application.DispatcherUnhandledException += OnDispatcher;
             AppDomain.CurrentDomain.UnhandledException += OnDomain;
-            TaskScheduler.UnobservedTaskException += OnTask;
         }
 
         /// <summary>
@@ -26,7 +24,6 @@ namespace ZaldeRen
         /// </summary>
         static void OnDispatcher(object sender, DispatcherUnhandledExceptionEventArgs e) { Show(Write("Dispatcher", e.Exception)); e.Handled = true; }
         static void OnDomain(object sender, UnhandledExceptionEventArgs e) { Show(Write("AppDomain", e.ExceptionObject as Exception)); }
-        static void OnTask(object sender, UnobservedTaskExceptionEventArgs e) { Write("TaskScheduler", e.Exception); e.SetObserved(); }
 
         static void Show(string path)
         {

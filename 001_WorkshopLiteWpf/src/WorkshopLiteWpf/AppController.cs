@@ -488,7 +488,7 @@ namespace WorkshopLiteWpf
             }
             CarbonTheme.Apply(win,t=="ToolRepairCarbon");
             // Tab navigation styling switches to its dark variant for the three dark themes.
-            NavigationChrome.Apply(tabs, t=="ToolRepairCarbon" || t=="Graphite" || t=="Midnight");
+            NavigationChrome.Apply(tabs, t=="ToolRepairCarbon" || t=="Graphite" || t=="Midnight", (Button)win.FindName("OutMachine"));
             ((Image)win.FindName("HeaderIllustration")).Source = MachineArt.Header();
         }
         private void Backup() { try { string p = Store.Backup(); MessageBox.Show(win, L.F("Varukoopia tehtud:\n{0}", p), "Workshop Lite", MessageBoxButton.OK, MessageBoxImage.Information); } catch (Exception ex) { MessageBox.Show(win, L.F("Varukoopia tegemine ebaõnnestus.\n{0}", ex.Message), "Workshop Lite"); } }

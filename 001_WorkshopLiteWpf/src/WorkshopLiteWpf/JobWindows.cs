@@ -114,6 +114,8 @@ public class PartEditWindow:Window
  private TextBox name=Ui.Box(),maker=Ui.Box(),code=Ui.Box(),fits=Ui.Box(),stock=Ui.Box(),buy=Ui.Box(),sell=Ui.Box(),min=Ui.Box(),notes=Ui.Area(),location=Ui.Box(),supplier=Ui.Box();
  private ComboBox category=new ComboBox(),picture;
  private Image preview=new Image{Height=120,Stretch=Stretch.Uniform};
+ // Previews the picture the grid will show: the chosen type, or for "auto" the guess from the name and category typed in.
+ private ImageSource ChosenArt(){return PartArt.Create(PartArt.Kind(new Part{PictureKind=Ui.ChoiceValue(picture,"auto"),Name=name.Text,Category=category.Text}));}
  public PartEditWindow(Part part)
  {
   p=part;
@@ -136,9 +138,9 @@ public class PartEditWindow:Window
   // The part's own photo is shown when it has one; otherwise the drawing of its picture type.
   preview.Source=PartArt.ForPart(p,true);stack.Children.Add(preview);
   picture=PartArt.Picker(p.PictureKind);
-  picture.SelectionChanged+=delegate{if(useDefault||string.IsNullOrWhiteSpace(p.ImageFile))preview.Source=PartArt.Create(Ui.ChoiceValue(picture,"auto"));};
+  picture.SelectionChanged+=delegate{if(useDefault||string.IsNullOrWhiteSpace(p.ImageFile))preview.Source=ChosenArt();};
   var clear=Ui.Button("Kasuta üldpilti",false);clear.HorizontalAlignment=HorizontalAlignment.Left;
-  clear.Click+=delegate{useDefault=true;preview.Source=PartArt.Create(Ui.ChoiceValue(picture,"auto"));};
+  clear.Click+=delegate{useDefault=true;preview.Source=ChosenArt();};
   Ui.FormRow(stack,"Pildi tüüp",picture);stack.Children.Add(new TextBlock{Text=L.T("Oma foto on eelistatud. Üldpilt on illustratiivne."),TextWrapping=TextWrapping.Wrap,Foreground=Ui.Muted,Margin=new Thickness(0,6,0,6)});stack.Children.Add(clear);
 
   Ui.FormRow(stack,"Varuosa nimetus",name);

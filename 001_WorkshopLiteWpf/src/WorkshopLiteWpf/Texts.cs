@@ -10,7 +10,7 @@ namespace WorkshopLiteWpf
     {
         static readonly Dictionary<string, string[]> values = new Dictionary<string, string[]>
         {
-            { "settings", new[] { "USB-varunduse seaded", "USB backup settings", "Настройки USB-копирования" } },
+            { "settings", new[] { "Seaded", "Settings", "Настройки" } },
             { "heading", new[] { "Varukoopia USB-kettale või teisele kettale", "Backup to a USB drive or another drive", "Резервная копия на USB-накопитель или другой диск" } },
             { "folder", new[] { "Varukoopiate kaust", "Backup folder", "Папка резервных копий" } },
             { "browse", new[] { "Vali kaust…", "Choose folder…", "Выбрать папку…" } },
