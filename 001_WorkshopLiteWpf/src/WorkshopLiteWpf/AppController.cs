@@ -214,7 +214,6 @@ namespace WorkshopLiteWpf
             win = (Window)XamlReader.Parse(xaml);
             WindowLayout.EnableHeaderDrag(win, (FrameworkElement)win.FindName("WindowDragHeader"));
             win.Icon = VisualUi.AppIcon();
-            ((Image)win.FindName("HeaderIllustration")).Source = MachineArt.Header();
             tabs = (TabControl)win.FindName("MainTabs");
             guidesTab = (TabItem)win.FindName("GuidesTab");
             guidesTab.Content = new RepairLibrary();
