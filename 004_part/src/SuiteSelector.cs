@@ -102,10 +102,11 @@ public class SuiteWindow : Form
         title.Text=Pick("Vali oma programm","Choose your program","Выберите программу");
         intro.Text=Pick("Kolm tasuta programmi ühes paketis. Workshop Lite 1.28 · TelriVel 1.30 · Filament Lite 1.6.","Three free programs in one package. Workshop Lite 1.28 · TelriVel 1.30 · Filament Lite 1.6.","Три бесплатные программы. Workshop Lite 1.28 · TelriVel 1.30 · Filament Lite 1.6.");
         note.Text=Pick("Tasuta ka ettevõttele. Prooviperioodi ega aktiveerimist pole.\nTeise programmi saad igal ajal valida ka programmi „Teave” aknast.","Free for business use too. No trial period or activation.\nYou can also open this selector from each program’s About window.","Бесплатно и для бизнеса. Нет пробного периода и активации.\nВыбор доступен также в окне «О программе» каждого приложения.");
-        // Old cards are removed and disposed before rebuilding, since a language change recreates
-        // every card with new text.
+        // Old cards, and the icon bitmaps their picture boxes hold, are removed and disposed before
+        // rebuilding, since a language change recreates every card with new text.
         while(cards.Controls.Count>0){
             Control old=cards.Controls[0];
+            foreach(Control c in old.Controls) if(c is PictureBox) ((PictureBox)c).Image.Dispose();
             cards.Controls.Remove(old); old.Dispose();
         }
         for(int i=0;i<3;i++){
@@ -185,7 +186,7 @@ public class SuiteWindow : Form
         // The reset runs before DefaultToLaunch reads settings, so a saved default is already
         // cleared when the window opens.
         foreach(string arg in Environment.GetCommandLineArgs())
-            if(arg=="/reset"){try{SuiteSupport.SetDefault("");}catch(Exception ex){MessageBox.Show(ex.Message);}}
+            if(string.Equals(arg,"/reset",StringComparison.OrdinalIgnoreCase)){try{SuiteSupport.SetDefault("");}catch(Exception ex){MessageBox.Show(ex.Message);}}
         string defaultProgram=SuiteSupport.DefaultToLaunch(Environment.GetCommandLineArgs());
         if(defaultProgram!="")
         {
