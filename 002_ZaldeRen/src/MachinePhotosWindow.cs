@@ -80,6 +80,15 @@ public class MachinePhotosWindow : Window
         RefreshGallery();
     }
 
+    // AddedAt is kept as day-first text for display, so it is read back as a date to order photos
+    // by age; text that is not such a date counts as oldest.
+    static DateTime AddedTime(MachinePhoto p)
+    {
+        DateTime t;
+        DateTime.TryParseExact(p.AddedAt,"dd.MM.yyyy HH:mm",System.Globalization.CultureInfo.InvariantCulture,System.Globalization.DateTimeStyles.None,out t);
+        return t;
+    }
+
     void RefreshGallery()
     {
         // Photos may be null on older saved jobs, so a list is created before any use.
@@ -89,11 +98,11 @@ public class MachinePhotosWindow : Window
         // the main photo, or else the oldest, is chosen, and null means the gallery is empty.
         var toSelect=selected;
         if(toSelect==null || !machine.Photos.Any(x=>x.Id==toSelect.Id))
-            toSelect=machine.Photos.OrderByDescending(x=>x.Primary).ThenBy(x=>x.AddedAt).FirstOrDefault();
+            toSelect=machine.Photos.OrderByDescending(x=>x.Primary).ThenBy(x=>AddedTime(x)).FirstOrDefault();
 
         // This order matches the fallback choice above, so the photo chosen by default is always
         // the first thumbnail.
-        foreach(var p in machine.Photos.OrderByDescending(x=>x.Primary).ThenBy(x=>x.AddedAt))
+        foreach(var p in machine.Photos.OrderByDescending(x=>x.Primary).ThenBy(x=>AddedTime(x)))
         {
             var card=new StackPanel{Width=118,Margin=new Thickness(4)};
             var b=new Border
