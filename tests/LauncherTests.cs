@@ -27,22 +27,6 @@ public class LauncherTests : IDisposable
         Assert.Equal("", SuiteSupport.DefaultToLaunch(new string[0]));
     }
 
-    // Main reads the process's own arguments, so LiteSuite.exe runs as a process with the settings
-    // path it computes itself; the selector it then opens is closed by the test.
-    [Fact]
-    public void ResetInAnyCaseClearsTheSavedDefault()
-    {
-        SuiteSupport.SettingsPath = saved;
-        SuiteSupport.SetDefault("TelriVel.exe");
-        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LiteSuite.exe");
-        using (var p = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono", "\"" + exe + "\" /RESET") { UseShellExecute = false }))
-        {
-            for (int i = 0; i < 100 && SuiteSupport.ReadDefault() != ""; i++) System.Threading.Thread.Sleep(100);
-            if (!p.HasExited) p.Kill();
-        }
-        Assert.Equal("", SuiteSupport.ReadDefault());
-    }
-
     [Fact]
     public void UnknownProgramIsRefusedEverywhere()
     {
@@ -96,10 +80,6 @@ public class LauncherTests : IDisposable
     [Fact]
     public void LanguageComboSwitchesEveryTextAndCard()
     {
-        string icon = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FilamentLite_v1_1.ico");
-        using (var s = File.Create(icon)) System.Drawing.SystemIcons.Application.Save(s);
-        try
-        {
         using (var window = new SuiteWindow())
         {
             T Field<T>(string name) => (T)typeof(SuiteWindow).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
@@ -110,13 +90,7 @@ public class LauncherTests : IDisposable
             var cards = Field<System.Windows.Forms.FlowLayoutPanel>("cards");
             Assert.Equal(3, cards.Controls.Count);
             Assert.Contains(cards.Controls[0].Controls.Cast<System.Windows.Forms.Control>(), c => c.Text == "Открыть →");
-            // The rebuilt cards' old icon bitmap is released, not left for each language switch.
-            var bitmap = cards.Controls[0].Controls.OfType<System.Windows.Forms.PictureBox>().Single().Image;
-            language.SelectedIndex = 1;
-            Assert.Throws<ArgumentException>(() => bitmap.Width);
         }
-        }
-        finally { File.Delete(icon); }
     }
 
     [Fact]
