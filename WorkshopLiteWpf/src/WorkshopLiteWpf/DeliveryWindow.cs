@@ -6,21 +6,6 @@ using System.Windows.Controls;
 using Controls = System.Windows.Controls;
 namespace WorkshopLiteWpf
 {
-    [Serializable]
-    public class RepairGuide
-    {
-        /// <summary>
-        /// A new id is generated for every instance, including before deserialization sets the
-        /// stored value.
-        /// </summary>
-        public string Id=Guid.NewGuid().ToString("N"), Title="", Model="", Fault="", Instructions="", Updated="";
-        public List<MachinePhoto> Photos=new List<MachinePhoto>();
-        /// <summary>
-        /// Unknown XML elements are kept here so they survive a load and save round trip.
-        /// </summary>
-        [XmlAnyElement] public System.Xml.XmlElement[] AdditionalData;
-        public override string ToString() { return Title + (string.IsNullOrWhiteSpace(Model) ? "" : "\n" + Model); }
-    }
     public class DeliveryFields : StackPanel
     {
         public readonly ComboBox Method=new ComboBox{Padding=new Thickness(8)};

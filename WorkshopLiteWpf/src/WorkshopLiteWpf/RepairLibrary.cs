@@ -4,11 +4,27 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Xml.Serialization;
 using Microsoft.Win32;
 using WpfColor = System.Windows.Media.Color;
 using WpfBrushes = System.Windows.Media.Brushes;
 
 namespace WorkshopLiteWpf {
+[Serializable]
+public class RepairGuide
+{
+    /// <summary>
+    /// A new id is generated for every instance, including before deserialization sets the
+    /// stored value.
+    /// </summary>
+    public string Id=Guid.NewGuid().ToString("N"), Title="", Model="", Fault="", Instructions="", Updated="";
+    public List<MachinePhoto> Photos=new List<MachinePhoto>();
+    /// <summary>
+    /// Unknown XML elements are kept here so they survive a load and save round trip.
+    /// </summary>
+    [XmlAnyElement] public System.Xml.XmlElement[] AdditionalData;
+    public override string ToString() { return Title + (string.IsNullOrWhiteSpace(Model) ? "" : "\n" + Model); }
+}
 public class RepairLibrary : Grid {
     readonly TextBox search = Ui.Box();
     readonly ListBox list = new ListBox { Margin = new System.Windows.Thickness(0,10,14,0) };
