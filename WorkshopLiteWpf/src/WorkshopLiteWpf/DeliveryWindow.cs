@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Xml.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using Controls = System.Windows.Controls;

@@ -2,7 +2,6 @@ using System;
 using System.Security.Principal;
 using System.Threading;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace WorkshopLiteWpf
 {

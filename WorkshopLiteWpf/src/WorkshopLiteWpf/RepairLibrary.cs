@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 using Microsoft.Win32;
-using WpfColor = System.Windows.Media.Color;
-using WpfBrushes = System.Windows.Media.Brushes;
 
 namespace WorkshopLiteWpf {
 [Serializable]

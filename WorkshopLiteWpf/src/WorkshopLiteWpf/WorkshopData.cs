@@ -1,25 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
-using System.Net.NetworkInformation;
-using System.Runtime.InteropServices;
-using System.Net.Mail;
-using System.Net.Security;
-using System.Security.Cryptography;
-using System.Printing;
-using System.Reflection.Emit;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Documents;
-using System.Windows.Xps;
-using System.Windows.Xps.Packaging;
-using System.Xml;
 using System.Xml.Serialization;
-using Microsoft.Win32;
 
 namespace WorkshopLiteWpf
 {
