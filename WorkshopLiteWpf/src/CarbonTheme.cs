@@ -136,6 +136,6 @@ public static class CarbonTheme
  public static string SupportDetails(string app,string language)
  {
   // The text holds only app, version and environment facts; no workshop data is included.
-  return app+"\r\nLiteSuite 1.8.0 Freeware\r\n"+System.Reflection.Assembly.GetExecutingAssembly().GetName().Version+"\r\nWindows: "+Environment.OSVersion.Version+"\r\n64-bit: "+Environment.Is64BitOperatingSystem+"\r\nLanguage: "+language+"\r\n.NET: "+Environment.Version;
+  return app+"\r\nLiteSuite "+SuiteSupport.BundleVersion+" Freeware\r\n"+System.Reflection.Assembly.GetExecutingAssembly().GetName().Version+"\r\nWindows: "+Environment.OSVersion.Version+"\r\n64-bit: "+Environment.Is64BitOperatingSystem+"\r\nLanguage: "+language+"\r\n.NET: "+Environment.Version;
  }
 }

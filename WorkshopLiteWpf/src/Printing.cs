@@ -319,14 +319,14 @@ public sealed class A4Builder
         Place(new Line { X1 = 0, Y1 = h - 3, X2 = Width, Y2 = h - 3, Stroke = Brushes.Gray, StrokeThickness = .5 }, Margin, y);
         y += h;
     }
-    public void Fields(string a, string av, string b, string bv, double min = 29)
+    public void Fields(string leftLabel, string leftValue, string rightLabel, string rightValue, double min = 29)
     {
         double half = (Width - 22) / 2;
-        TextBlock left = Block(a + ": " + (av ?? ""), 13.3, false, half), right = Block(b + ": " + (bv ?? ""), 13.3, false, half);
+        TextBlock left = Block(leftLabel + ": " + (leftValue ?? ""), 13.3, false, half), right = Block(rightLabel + ": " + (rightValue ?? ""), 13.3, false, half);
         double h = Math.Max(min, Math.Max(left.DesiredSize.Height, right.DesiredSize.Height) + 8);
         // If a two-column row can't fit on one page, each half is laid out as its own full-width
         // field, which can then split.
-        if (h > 965) { Field(a, av, min); Field(b, bv, min); return; }
+        if (h > 965) { Field(leftLabel, leftValue, min); Field(rightLabel, rightValue, min); return; }
         Room(h);
         Place(left, Margin, y + 2); Place(right, Margin + half + 22, y + 2);
         foreach (double x in new[] { Margin, Margin + half + 22 })
@@ -338,9 +338,9 @@ public sealed class A4Builder
         Room(100);
         Place(new GearMark { Width = 78, Height = 78 }, Margin, y);
         // The name column leaves 100 units for the 78-unit gear mark and the gap after it.
-        TextBlock name = Block(string.IsNullOrWhiteSpace(company) ? "" : company, 24, true, SuitePrinting.A4Width - 2 * Margin - 100);
+        TextBlock name = Block(string.IsNullOrWhiteSpace(company) ? "" : company, 24, true, Width - 100);
         Place(name, Margin + 98, y + 3);
-        TextBlock details = Block(contact, 11, false, SuitePrinting.A4Width - 2 * Margin - 100);
+        TextBlock details = Block(contact, 11, false, Width - 100);
         Place(details, Margin + 98, y + name.DesiredSize.Height + 10);
         // The header takes at least 88 units so the gear mark never overlaps the next block.
         y += Math.Max(88, name.DesiredSize.Height + details.DesiredSize.Height + 20);
@@ -351,7 +351,7 @@ public sealed class A4Builder
         for (int i = 0; i < document.Pages.Count; i++)
         {
             FixedPage current = document.Pages[i].Child;
-            TextBlock left = Block(reference, 9, false, SuitePrinting.A4Width - 2 * Margin - 100);
+            TextBlock left = Block(reference, 9, false, Width - 100);
             FixedPage.SetLeft(left, Margin); FixedPage.SetTop(left, 1082); current.Children.Add(left);
             TextBlock right = Block((i + 1) + " / " + document.Pages.Count, 9, false, 75);
             right.TextAlignment = TextAlignment.Right;
