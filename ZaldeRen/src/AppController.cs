@@ -484,7 +484,7 @@ namespace ZaldeRen
             if(d.Id.StartsWith("job:")){var m=Store.Data.Machines.FirstOrDefault(x=>x.Id==d.Id.Substring(4));if(m!=null){var w=new PaymentWindow(m){Owner=this.win};if(w.ShowDialog()==true){Store.Save();RefreshAll();}}return;}
             // A new Debtor is added to the store only after the dialog confirms, so cancelling a
             // new entry leaves no empty record behind.
-            var win=new DebtorEditWindow(d){Owner=this.win}; if(win.ShowDialog()==true){ if(create)Store.Data.Debtors.Add(d); Store.Save(); RefreshDebtors(); }
+            var dialog=new DebtorEditWindow(d){Owner=this.win}; if(dialog.ShowDialog()==true){ if(create)Store.Data.Debtors.Add(d); Store.Save(); RefreshDebtors(); }
         }
         private void DeleteDebtor(object sender,RoutedEventArgs e)
         {
@@ -514,10 +514,10 @@ namespace ZaldeRen
             // The trash count covers both machines and parts; with zero items no "(0)" suffix is
             // shown.
             if (trashButton != null) trashButton.Content = "♲  " + L.T("Prügikast") + (trash>0 ? " ("+trash+")" : "");
-            // The 30 shown here is only text in the footer; this method does not limit the number
-            // of backups.
+            // The footer shows the store's automatic backup limit; this method does not limit the
+            // number of backups.
             footer.Text = L.F("Vabavara  •  Auto-backup: kuni {0} koopiat  •  Masinaid sees: {1}  •  Varuosi: {2}",
-                30,
+                Store.MaxAutoBackups,
                 Store.Data.Machines.Count(x => !x.Archived && !x.Deleted),
                 Store.Data.Parts.Count(x => !x.Deleted));
         }
@@ -751,21 +751,21 @@ namespace ZaldeRen
             // The work number is taken from Store.NextTr before the dialog opens; cancelling
             // discards the machine and does not add it to the list.
             var m = new Machine { TrNo = Store.NextTr(), DateIn = DateTime.Now.ToString("dd.MM.yyyy"), Status = "Ootab" };
-            var win = new MachineEditWindow(m, true){Owner=this.win};
-            if (win.ShowDialog()==true && win.Saved){
+            var dialog = new MachineEditWindow(m, true){Owner=this.win};
+            if (dialog.ShowDialog()==true && dialog.Saved){
                 Store.Data.Machines.Add(m); Store.Save(); RefreshAll();
                 MessageBox.Show(this.win,L.F("Masin lisatud.\n\nTöö number: {0}",m.TrNo),"TelriVel",MessageBoxButton.OK,MessageBoxImage.Information);
             }
         }
         private void EditMachine(object s, RoutedEventArgs e){
             var m=SelectedIn(); if(m==null){NeedSelection("Vali masin.");return;}
-            var win=new MachineEditWindow(m,false){Owner=this.win};
-            if(win.ShowDialog()==true && win.Saved){ Store.Save(); RefreshAll(); }
+            var dialog=new MachineEditWindow(m,false){Owner=this.win};
+            if(dialog.ShowDialog()==true && dialog.Saved){ Store.Save(); RefreshAll(); }
         }
         private void ArchiveSelected(object s, RoutedEventArgs e){
             var m=SelectedIn(); if(m==null){NeedSelection("Vali masin, mille annad välja.");return;}
-            var win=new ArchiveWindow(m){Owner=this.win};
-            if(win.ShowDialog()==true && win.Saved){ Store.Save(); RefreshAll(); tabs.SelectedIndex=2; }
+            var dialog=new ArchiveWindow(m){Owner=this.win};
+            if(dialog.ShowDialog()==true && dialog.Saved){ Store.Save(); RefreshAll(); tabs.SelectedIndex=2; }
         }
         private void DeleteInside(object s, RoutedEventArgs e){
             var m=SelectedIn(); if(m==null){NeedSelection("Vali kustutatav masin.");return;}
@@ -817,13 +817,13 @@ namespace ZaldeRen
             // New parts start with Stock 1 and MinStock 1, so under the <= rule they count as
             // needing an order until stock is raised above the minimum.
             var p = new Part(){Stock=1,MinStock=1};
-            var win=new PartEditWindow(p){Owner=this.win};
-            if(win.ShowDialog()==true && win.Saved){Store.Data.Parts.Add(p);Store.Save();RefreshCategoryFilter();RefreshAll();}
+            var dialog=new PartEditWindow(p){Owner=this.win};
+            if(dialog.ShowDialog()==true && dialog.Saved){Store.Data.Parts.Add(p);Store.Save();RefreshCategoryFilter();RefreshAll();}
         }
         private void EditPart(object s, RoutedEventArgs e) {
             var p=SelectedPart(); if(p==null){NeedSelection("Vali varuosa.");return;}
-            var win=new PartEditWindow(p){Owner=this.win};
-            if(win.ShowDialog()==true && win.Saved){ Store.Save(); RefreshCategoryFilter(); RefreshAll(); }
+            var dialog=new PartEditWindow(p){Owner=this.win};
+            if(dialog.ShowDialog()==true && dialog.Saved){ Store.Save(); RefreshCategoryFilter(); RefreshAll(); }
         }
         private void ChangePartImage(object s, RoutedEventArgs e) {
             var p=SelectedPart(); if(p==null){NeedSelection("Vali varuosa.");return;}
@@ -859,7 +859,7 @@ namespace ZaldeRen
                 p.Name,p.Category,p.Manufacturer,p.Location,p.Supplier,p.PartNo,p.Fits,p.Stock,Ui.Money(p.PurchasePrice),Ui.Money(p.SellPrice),p.MinStock,p.Notes);
         }
         private void ShowOrderList(object s,RoutedEventArgs e){ShowTable(L.T("Ostunimekiri"),Store.Data.Parts.Where(x=>!x.Deleted && x.Stock<=x.MinStock).OrderBy(x=>x.Manufacturer).ThenBy(x=>x.Name).Select(x=>new{Kategooria=x.Category,Varuosa=x.Name,Tootja=x.Manufacturer,Asukoht=x.Location,Tarnija=x.Supplier,Kood=x.PartNo,Jääk=x.Stock,Min=x.MinStock,Sobivus=x.Fits}).ToList());}
-        private void EditPayment(object s,RoutedEventArgs e){var m=SelectedOut(); if(m==null){ NeedSelection("Vali väljastatud masin.");return;} var win=new PaymentWindow(m){Owner=this.win}; if(win.ShowDialog()==true && win.Saved){ Store.Save(); RefreshAll(); }}
+        private void EditPayment(object s,RoutedEventArgs e){var m=SelectedOut(); if(m==null){ NeedSelection("Vali väljastatud masin.");return;} var dialog=new PaymentWindow(m){Owner=this.win}; if(dialog.ShowDialog()==true && dialog.Saved){ Store.Save(); RefreshAll(); }}
         private void Search(object s,RoutedEventArgs e){
             string q=(searchBox.Text??"").Trim().ToLowerInvariant();
             var list=new List<SearchRow>();

@@ -124,9 +124,9 @@ public static class LabelLayout
                 FixedPage.SetTop(label, a4 ? Dip(format.TopMm + (slot / format.Columns) * format.HeightMm) : 0);
                 page.Children.Add(label);
             }
-            var content2 = new PageContent();
-            ((System.Windows.Markup.IAddChild)content2).AddChild(page);
-            document.Pages.Add(content2);
+            var pageContent = new PageContent();
+            ((System.Windows.Markup.IAddChild)pageContent).AddChild(page);
+            document.Pages.Add(pageContent);
         }
         return document;
     }

@@ -100,12 +100,11 @@ namespace ZaldeRen {
             add.Click += delegate {
                 // The new part starts with a stock of 1 and is linked to this vehicle, so it fits
                 // and sorts to the top.
-                var temp = new Part { Stock = 1 }; temp.CompatibleMachines.Add(Records.MachineKey(machine));
-                var edit = new PartEditWindow(temp) { Owner = this };
-                bool? saved = edit.ShowDialog();
+                var part = new Part { Stock = 1 }; part.CompatibleMachines.Add(Records.MachineKey(machine));
+                var edit = new PartEditWindow(part) { Owner = this };
                 // The part is stored and preselected only if the edit dialog returned true; on
                 // cancel it is discarded.
-                if (saved == true && saved.HasValue) { Store.Data.Parts.Add(temp); Store.Save(); Selected.Add(temp.Id); refresh(); } };
+                if (edit.ShowDialog() == true) { Store.Data.Parts.Add(part); Store.Save(); Selected.Add(part.Id); refresh(); } };
             save.Click += delegate { DialogResult = true; }; refresh();
         }
     }

@@ -22,15 +22,15 @@ namespace ZaldeRen
             Content=new ScrollViewer{Content=root,VerticalScrollBarVisibility=ScrollBarVisibility.Auto};
             Heading(root, L.T("Seaded"),30);
             Heading(root, SuitePrinting.T(L.Code,"Kujundus","Appearance","Оформление"),16);
-            ComboBox theme_box=new ComboBox{Name="AppearanceTheme",Padding=new Thickness(8),Margin=new Thickness(0,0,0,12)};
+            ComboBox themeBox=new ComboBox{Name="AppearanceTheme",Padding=new Thickness(8),Margin=new Thickness(0,0,0,12)};
             // The item order must match the main window's ThemeSelector, because the selected
             // index is passed through unchanged. Index 4 is the carbon theme.
-            theme_box.Items.Add("Classic Light"); theme_box.Items.Add("Blue Grey"); theme_box.Items.Add("Graphite"); theme_box.Items.Add("Midnight");
-            theme_box.Items.Add("JaldaNor Carbon");
+            themeBox.Items.Add("Classic Light"); themeBox.Items.Add("Blue Grey"); themeBox.Items.Add("Graphite"); themeBox.Items.Add("Midnight");
+            themeBox.Items.Add("JaldaNor Carbon");
             // setTheme runs first so that Store.Data.Theme is already updated when
             // CarbonTheme.Apply reads it.
-            theme_box.SelectedIndex=theme; theme_box.SelectionChanged+=delegate{ setTheme(theme_box.SelectedIndex); CarbonTheme.Apply(this, Store.Data.Theme == "JaldaNorCarbon"); };
-            root.Children.Add(theme_box);
+            themeBox.SelectedIndex=theme; themeBox.SelectionChanged+=delegate{ setTheme(themeBox.SelectedIndex); CarbonTheme.Apply(this, Store.Data.Theme == "JaldaNorCarbon"); };
+            root.Children.Add(themeBox);
             root.Children.Add(new TextBlock{Text=SuitePrinting.T(L.Code,"Kujundus jäetakse järgmiseks avamiseks meelde.","Your appearance choice is saved.","Оформление сохраняется для следующего запуска."),Foreground=Ui.Muted,TextWrapping=TextWrapping.Wrap,Margin=new Thickness(0,0,0,24)});
             Heading(root, SuitePrinting.T(L.Code,"Andmed ja varukoopiad","Data and backups","Данные и резервные копии"),16);
             WrapPanel group = new WrapPanel{Margin=new Thickness(0,8,0,12)}; root.Children.Add(group);

@@ -381,12 +381,12 @@ public static class Store
                 // Small images are copied as they are; larger ones are scaled down and saved as JPEG.
                 if (Math.Max(src.Width, src.Height) <= maxSide && fileLength > 0 && fileLength <= 1200000)
                 {
-                    var safeExt0 = string.IsNullOrWhiteSpace(ext) ? ".jpg" : ext;
+                    var safeExt = string.IsNullOrWhiteSpace(ext) ? ".jpg" : ext;
                     // The timestamp plus eight GUID characters keeps names unique, so the
                     // overwrite flag does not replace an existing photo.
-                    var name0 = prefix + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + "_" + Guid.NewGuid().ToString("N").Substring(0, 8) + safeExt0;
-                    File.Copy(sourceFile, Path.Combine(targetDir, name0), true);
-                    return name0;
+                    var name = prefix + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + "_" + Guid.NewGuid().ToString("N").Substring(0, 8) + safeExt;
+                    File.Copy(sourceFile, Path.Combine(targetDir, name), true);
+                    return name;
                 }
                 // For example 4000 × 3000 gives scale 0.48 and a 1920 × 1440 result.
                 double baseScale = Math.Min(1.0, (double)maxSide / Math.Max(src.Width, src.Height));
