@@ -1,8 +1,5 @@
 using System;
-using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
-using System.Windows.Shapes;
 namespace FilamentLite
 {
     /// <summary>

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 namespace FilamentLite {
 /// <summary>
 /// Dialog that creates a spool, or several identical ones, or edits an existing one. Result and
