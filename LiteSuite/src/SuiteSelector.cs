@@ -1,12 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
-using System.Resources;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
-using System.Xml;
 
 public class SuiteWindow : Form
 {
@@ -40,9 +36,7 @@ public class SuiteWindow : Form
         MinimumSize=new Size(720,600);
         // Height is taken after ClientSize so it includes the window frame; it is then clamped to
         // the primary screen's working area.
-        int requestedHeight=Height;
-        Rectangle workingArea=Screen.PrimaryScreen.WorkingArea;
-        Height=Math.Min(requestedHeight, workingArea.Height);
+        Height=Math.Min(Height, Screen.PrimaryScreen.WorkingArea.Height);
         AutoScaleMode=AutoScaleMode.None;
         StartPosition=FormStartPosition.CenterScreen;
         Font=new Font("Segoe UI",10);
