@@ -179,9 +179,9 @@ public class SuiteWindow : Form
         }
         // The reset runs before DefaultToLaunch reads settings, so a saved default is already
         // cleared when the window opens.
-        foreach(string arg in Environment.GetCommandLineArgs())
+        foreach(string arg in rawArgs)
             if(string.Equals(arg,"/reset",StringComparison.OrdinalIgnoreCase)){try{SuiteSupport.SetDefault("");}catch(Exception ex){MessageBox.Show(ex.Message);}}
-        string defaultProgram=SuiteSupport.DefaultToLaunch(Environment.GetCommandLineArgs());
+        string defaultProgram=SuiteSupport.DefaultToLaunch(rawArgs);
         if(defaultProgram!="")
         {
             try{SuiteSupport.Launch(defaultProgram,"");}
